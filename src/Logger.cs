@@ -19,26 +19,35 @@ namespace lib.span {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void WriteDebug(String iText) {
+            log.Debug(iText);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void WriteInfo(String iText) {
+            log.Info(iText);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void WriteError(String iText) {
+            log.Error(iText);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ConsoleDebug(String iText) {
+            log.Debug(iText);
+            WriteLogEvent(iText);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ConsoleInfo(String iText) {
+            log.Info(iText);
+            WriteLogEvent(iText);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ConsoleError(String iText) {
+            log.Error(iText);
+            WriteLogEvent(iText);
         }
 
         /// <summary>
@@ -47,6 +56,7 @@ namespace lib.span {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void WriteLogEvent(String iText) {
+            SDLConsoleLog.OnLogRaised(new LogRaisedEventArgs { Text = iText });
         }
     }
 }

@@ -54,8 +54,7 @@ namespace lib.span.SpanInfo
         private SortedDictionary<String, RSK_SPAN_CTRL> spanCtrlCache;
         private SortedDictionary<String, SpanInfoFactory> spanFactoryCache;
         /// <summary>
-        /// Created at construction, so it is never null, unlike the other caches, which start out
-        /// null.
+        /// Created at construction, so it is never null, like the other caches.
         /// </summary>
         private Dictionary<String, DataRow> storedSpan = new Dictionary<String, DataRow>();
 
@@ -70,8 +69,7 @@ namespace lib.span.SpanInfo
         private List<RSK_SPAN_EXCH_INFO> exchInfoList;
         private List<RSK_SPAN_CTRL> spanCtrlList;
         /// <summary>
-        /// Starts out null. It must be assigned before anything locks on it, or the lock statement
-        /// throws ArgumentNullException.
+        /// Assigned by the constructor, before anything locks on it.
         /// </summary>
         private Object ctrlLockObj;
 
@@ -90,6 +88,14 @@ namespace lib.span.SpanInfo
         /// <summary>Constructs a new controller to get and book RSK span tables. </summary>
         public SpanInfoController()
         {
+            spanCtrlCache           = new SortedDictionary<String, RSK_SPAN_CTRL>();
+            spanFactoryCache        = new SortedDictionary<String, SpanInfoFactory>();
+            InterCommodCreditCache  = new Dictionary<String, SortedList<String, InterCommodSpreadCredit>>();
+            AllCcyRateCache         = new SortedDictionary<String, CCYRate>();
+            orgMastList             = new List<RSK_ORGMAST_CTRL>();
+            exchInfoList            = new List<RSK_SPAN_EXCH_INFO>();
+            spanCtrlList            = new List<RSK_SPAN_CTRL>();
+            ctrlLockObj             = new Object();
         }
         #endregion
 
@@ -100,7 +106,7 @@ namespace lib.span.SpanInfo
         {
             get
             {
-                return null;
+                return controller;
             }
         }
         #endregion
