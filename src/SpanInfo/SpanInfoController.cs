@@ -3,6 +3,10 @@ using System.Data;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
 
 using lib.common.database;
 using lib.common.exception;
@@ -118,6 +122,14 @@ namespace lib.span.SpanInfo
         /// </summary>
         public void ReloadAllSpanFiles(string iUserId)
         {
+            lock (ctrlLockObj)
+            {
+                Logger.WriteInfo("ReloadAllSpanFiles requested by " + iUserId);
+                TruncateAllRskTables();
+                ReadAllSpanFiles();
+                foreach (RSK_SPAN_CTRL ctrl in spanCtrlCache.Values)
+                    ReadSpanFileToDB(ctrl);
+            }
         }
 
         /// <summary>
@@ -126,41 +138,65 @@ namespace lib.span.SpanInfo
         /// </summary>
         public void ReloadSpanFile(string iUserId, string iSpanSourceId)
         {
+            lock (ctrlLockObj)
+            {
+                Logger.WriteInfo("ReloadSpanFile " + iSpanSourceId + " requested by " + iUserId);
+                if (ReloadRskSpanCtrl(iSpanSourceId) == 0)
+                {
+                    Logger.WriteError("Unknown SPAN source " + iSpanSourceId);
+                    return;
+                }
+                DeleteRskRows(iSpanSourceId);
+                ReadSpanFileToDB(spanCtrlCache[iSpanSourceId]);
+                ReadSpanFile(iSpanSourceId);
+            }
         }
 
         public  RSK_SPAN_CTRL GetRskSpanCtrl(String iSpanSourceId)
         {
-            return null;
+            if (!spanCtrlCache.ContainsKey(iSpanSourceId))
+                return null;
+            return spanCtrlCache[iSpanSourceId];
         }
 
         public List<RSK_SPAN_CTRL> GetRskSpanCtrlList()
         {
-            return null;
+            return new List<RSK_SPAN_CTRL>(spanCtrlCache.Values);
         }
 
         public  List<String> GetSpanDataAvailableExchange()
         {
-            return null;
+            return new List<String>(spanFactoryCache.Keys);
         }
 
         public List<Object> GetSpanDataCombinedCommodity(String iExchange, String iCombinedCommodity)
         {
-            return null;
+            SpanInfoFactory factory = GetSpanInfoFactory(iExchange);
+            if (factory == null || !factory.RecordList.ContainsKey(iCombinedCommodity))
+                return new List<Object>();
+            return factory.RecordList[iCombinedCommodity];
         }
 
         public List<Object> GetSpanDataCommodity(String iExchange, String iCommodity)
         {
-            return null;
+            return GetSpanDataCombinedCommodity(iExchange, iCommodity);
         }
 
         public List<Object> GetSpanDataScanRisk(String iExchange, String iKey)
         {
-            return null;
+            SpanInfoFactory factory = GetSpanInfoFactory(iExchange);
+            if (factory == null)
+                return new List<Object>();
+            return factory.SeriesList.Values.Where(s => s.SpanProductCode == iKey).Cast<Object>().ToList();
         }
 
         public  SpanInfoFactory GetSpanInfoFactory(String iSpanExchange)
         {
-            return null;
+            if (!DataLoaded)
+                ReadAllSpanFiles();
+            if (!spanFactoryCache.ContainsKey(iSpanExchange))
+                return null;
+            return spanFactoryCache[iSpanExchange];
         }
 
         /// <summary>
@@ -169,22 +205,28 @@ namespace lib.span.SpanInfo
         /// </summary>
         public Boolean IsExistedInterCommodSprdCr(String iSpanSourceId, String iSpanExchange, String iCombinedCommodCode)
         {
-            return true;
+            return InterCommodCreditCache.ContainsKey(iSpanSourceId) && InterCommodCreditCache[iSpanSourceId].Values.Any(c =>
+                Enumerable.Range(0, c.LegExchCode.Count).Any(i => c.LegExchCode[i] == iSpanExchange && c.LegCombCommod[i] == iCombinedCommodCode));
         }
 
         public String GetSpanExchCode(String iExchangeCode)
         {
-            return null;
+            RSK_ORGMAST_CTRL org = orgMastList.Find(o => o.EXCH_CODE == iExchangeCode);
+            return org == null ? null : org.SPAN_EXCH_CODE;
         }
 
         public String GetSpanProductCode(String iExchange, String iProductCode)
         {
-            return null;
+            RSK_SPAN_EXCH_INFO info = exchInfoList.Find(e => e.EXCH_CODE == iExchange && e.PROD_CODE == iProductCode);
+            return info == null ? null : info.SPAN_PROD_CODE;
         }
 
         public String GetSpanCombCommodCode(String iExchange, String iSpanProductCode)
         {
-            return null;
+            SpanInfoFactory factory = GetSpanInfoFactory(iExchange);
+            if (factory == null || !factory.ProductList.ContainsKey(iSpanProductCode))
+                return null;
+            return factory.ProductList[iSpanProductCode].CombCommodCode;
         }
 
         #endregion
@@ -192,10 +234,141 @@ namespace lib.span.SpanInfo
 
         private void ReadAllSpanFiles()
         {
+            ReloadRskSpanCtrl(AllRecords);
+            foreach (RSK_SPAN_CTRL ctrl in spanCtrlCache.Values)
+                ReadSpanFile(ctrl);
+            DataLoaded = true;
         }
 
         private Boolean ReadSpanFile(RSK_SPAN_CTRL iSpanCtrl)
         {
+            SpanInfoFactory factory = null;
+            CombinedCommodityData comb = null;
+            RSK_SPAN_REC81 rec81 = null;
+            // per product: risk array and settlement price scales, delta scaling factor
+            Dictionary<String, decimal> riskScale = new Dictionary<String, decimal>(), priceScale = new Dictionary<String, decimal>(),
+                                        deltaScale = new Dictionary<String, decimal>();
+            List<RSK_SPAN_REC6> rec6List = new List<RSK_SPAN_REC6>();
+            List<RSK_SPAN_REC14> rec14List = new List<RSK_SPAN_REC14>();
+            try
+            {
+                foreach (RSK_SPAN_REC rec in ReadRecords(iSpanCtrl))
+                {
+                    String key = null;
+                    SpanPositionData series = null;
+                    switch (rec)
+                    {
+                        case CCYRate r:
+                            AllCcyRateCache[r.FromCCY + r.ToCCY] = r;
+                            break;
+                        case RSK_SPAN_REC1 r:
+                            factory = spanFactoryCache[r.EXCH_ACRONYM] = new SpanInfoFactory(r.EXCH_ACRONYM);
+                            break;
+                        case RSK_SPAN_REC20 r:
+                            m_ExchangeDtlsObj = r;
+                            factory = spanFactoryCache[r.EXCH_CODE] = new SpanInfoFactory(r.EXCH_CODE);
+                            break;
+                        case RSK_SPAN_RECP r:
+                            priceScale[key = r.PROD_CODE] = (decimal)Math.Pow(10, -(double)r.SETTLE_DEC_LOC);
+                            factory.ValueFactorList[key] = r.VALUE_FACTOR;
+                            break;
+                        case RSK_SPAN_REC2 r:
+                            comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                            for (int i = 0; i < r.PROD_CODE.Count; i++)
+                            {
+                                factory.ProductList[r.PROD_CODE[i]] = comb;
+                                riskScale[r.PROD_CODE[i]] = (decimal)Math.Pow(10, -(double)r.RISK_DEC_LOC[i]);
+                            }
+                            break;
+                        case RSK_SPAN_REC3 r:
+                            factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
+                            break;
+                        case RSK_SPAN_REC4 r:
+                            comb = factory.CombCommodList[key = r.COMB_COMMOD_CODE];
+                            comb.DeliveryPeriod = r.DELIVERY_PERIOD;
+                            comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
+                            comb.ShortOptionMinRate = r.SOM_RATE;
+                            break;
+                        case RSK_SPAN_RECC r:
+                            factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
+                            break;
+                        case RSK_SPAN_RECB r:
+                            factory.PriceScanList[key = r.PROD_CODE] = r.PRICE_SCAN * priceScale[key] * factory.ValueFactorList[key];
+                            deltaScale[key] = r.DELTA_SCALE;
+                            break;
+                        case RSK_SPAN_REC82 r:
+                            decimal scale = riskScale[key = r.PROD_CODE];
+                            series = new SpanPositionData { SpanProductCode = key, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
+                                ContractPeriod = r.FUT_PERIOD, OptionPeriod = r.OPT_PERIOD, Strike = r.STRIKE, Delta = r.DELTA,
+                                ScanRisk = rec81.RISK_ARRAY.Concat(r.RISK_ARRAY).Select(v => v * scale).ToArray(),
+                                DeltaScale = deltaScale[key], Price = r.PRICE * priceScale[key] };
+                            break;
+                        case RSK_SPAN_REC81 r:
+                            rec81 = r;
+                            key = r.PROD_CODE;
+                            break;
+                        case RSK_SPAN_REC6 r:
+                            rec6List.Add(r);
+                            break;
+                        case RSK_SPAN_REC14 r:
+                            rec14List.Add(r);
+                            break;
+                        case RSK_SPAN_REC30 r:
+                            m_CombinedContractDtlsObj = r;
+                            comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                            comb.ShortOptionMinRate = r.SOM_RATE;
+                            break;
+                        case RSK_SPAN_REC31 r:
+                            comb.IntraMonthList.AddRange(r.MONTH_TIERS);
+                            key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                            break;
+                        case RSK_SPAN_REC32 r:
+                            comb.IntraSpreadChrgList.Add(r);
+                            key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                            break;
+                        case RSK_SPAN_REC33 r:
+                            comb.DeliveryPeriod = r.DELIVERY_PERIOD;
+                            comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
+                            key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                            break;
+                        case RSK_SPAN_REC40 r:
+                            m_ContractDtlsObj = r;
+                            factory.ProductList[key = r.CONTRACT_CODE] = comb;
+                            factory.ValueFactorList[key] = r.TICK_VALUE / r.MIN_FLUCTUATION;
+                            factory.PriceScanList[key] = r.SCAN_RANGE * factory.ValueFactorList[key];
+                            break;
+                        case RSK_SPAN_REC50 r:
+                            m_ContractExpiryDtlsObj = r;
+                            key = m_ContractDtlsObj.CONTRACT_CODE;
+                            break;
+                        case RSK_SPAN_REC60 r:
+                            series = new SpanPositionData { SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE,
+                                ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL, ContractPeriod = m_ContractExpiryDtlsObj.EXPIRY_PERIOD,
+                                OptionPeriod = r.PUT_CALL == "" ? "" : m_ContractExpiryDtlsObj.EXPIRY_PERIOD, Strike = r.STRIKE, Delta = r.DELTA,
+                                ScanRisk = r.RISK_ARRAY.ToArray(), DeltaScale = 1, Price = r.PRICE / m_ContractDtlsObj.TICK_DENOMINATOR };
+                            break;
+                    }
+                    if (series != null)
+                    {
+                        series.SpanExchCode = factory.SpanExchCode;
+                        factory.SeriesList[series.SeriesKey] = series;
+                    }
+                    if (key != null)
+                    {
+                        if (!factory.RecordList.ContainsKey(key))
+                            factory.RecordList[key] = new List<Object>();
+                        factory.RecordList[key].Add(rec);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.WriteError("Cannot read SPAN file " + iSpanCtrl.SPAN_FILE_PATH + ": " + e.GetBaseException().Message);
+                return false;
+            }
+            CtrlBuildRec6(iSpanCtrl.SPAN_SOURCE_ID, rec6List);
+            CtrlBuildRec14(iSpanCtrl.SPAN_SOURCE_ID, rec14List);
+            SetBaseCCY(BaseCCY);
             return true;
         }
 
@@ -205,30 +378,64 @@ namespace lib.span.SpanInfo
         /// </summary>
         private Boolean ReadSpanFile(String iSpanSourceId)
         {
-            return true;
+            RSK_SPAN_CTRL ctrl = GetRskSpanCtrl(iSpanSourceId);
+            return ctrl != null && ReadSpanFile(ctrl);
         }
 
         private Int32 ReloadRskSpanCtrl(String iCacheKey)
         {
-            return 0;
+            if (iCacheKey == AllRecords)
+                spanCtrlCache.Clear();
+            else
+                spanCtrlCache.Remove(iCacheKey);
+            foreach (RSK_SPAN_CTRL ctrl in spanCtrlList)
+                if (iCacheKey == AllRecords || ctrl.SPAN_SOURCE_ID == iCacheKey)
+                    spanCtrlCache[ctrl.SPAN_SOURCE_ID] = ctrl;
+            return iCacheKey == AllRecords ? spanCtrlCache.Count : spanCtrlCache.ContainsKey(iCacheKey) ? 1 : 0;
         }
 
         private Boolean ReadSpanFileToDB(RSK_SPAN_CTRL iSpanCtrl)
         {
+            try
+            {
+                new EntityStore(DbConnection).Insert(ReadRecords(iSpanCtrl));
+            }
+            catch (Exception e)
+            {
+                Logger.WriteError("Cannot write SPAN file " + iSpanCtrl.SPAN_FILE_PATH + " to the database: " + e.GetBaseException().Message);
+                return false;
+            }
             return true;
         }
 
         private void ReConstructCCYPair(String fromCCY)
         {
+            CCYRate direct = null, inverse = null, leg;
+            AllCcyRateCache.TryGetValue(fromCCY + BaseCCY, out direct);
+            AllCcyRateCache.TryGetValue(BaseCCY + fromCCY, out inverse);
+            if (direct == null && inverse != null)
+                direct = new CCYRate { FromCCY = fromCCY, ToCCY = BaseCCY, Rate = 1 / inverse.Rate };
+            foreach (CCYRate first in AllCcyRateCache.Values.ToList())
+                if (direct == null && first.FromCCY == fromCCY && AllCcyRateCache.TryGetValue(first.ToCCY + BaseCCY, out leg))
+                    direct = new CCYRate { FromCCY = fromCCY, ToCCY = BaseCCY, Rate = first.Rate * leg.Rate };
+            if (direct == null)
+                return;
+            AllCcyRateCache[fromCCY + BaseCCY] = direct;
+            if (inverse == null)
+                AllCcyRateCache[BaseCCY + fromCCY] = new CCYRate { FromCCY = BaseCCY, ToCCY = fromCCY, Rate = 1 / direct.Rate };
         }
 
         private Boolean CtrlBuildRec6(String iSpanSourceId, List<RSK_SPAN_REC6> iRec6List)
         {
+            foreach (RSK_SPAN_REC6 rec in iRec6List)
+                AddInterCommodCredit(iSpanSourceId, rec);
             return true;
         }
 
         private Boolean CtrlBuildRec14(String iSpanSourceId, List<RSK_SPAN_REC14> iRec14List)
         {
+            foreach (RSK_SPAN_REC14 rec in iRec14List)
+                AddInterCommodCredit(iSpanSourceId, rec);
             return true;
         }
 
@@ -237,9 +444,64 @@ namespace lib.span.SpanInfo
         /// </summary>
         private Int32 TruncateAllRskTables()
         {
-            return 0;
+            return DeleteRskRows(null);
         }
         
+
+        /// <summary>Every record of a SPAN file, the format record first; a line of no known record is passed over.</summary>
+        private static List<RSK_SPAN_REC> ReadRecords(RSK_SPAN_CTRL iSpanCtrl)
+        {
+            String format = null;
+            List<RSK_SPAN_REC> records = new List<RSK_SPAN_REC>();
+            foreach (String line in File.ReadLines(iSpanCtrl.SPAN_FILE_PATH))
+            {
+                if (format == null)
+                {
+                    records.Add(SpanDataReader.GetRec0(iSpanCtrl, line, out format));
+                    continue;
+                }
+                MethodInfo getRec = typeof(SpanDataReader).GetMethod("GetRec" + line.PadRight(2).Substring(0, 2).Trim());
+                if (getRec != null)
+                    records.Add((RSK_SPAN_REC)getRec.Invoke(null, new Object[] { iSpanCtrl, line, format }));
+            }
+            return records;
+        }
+
+        private static List<T> ReadControlFile<T>(String iPath)
+        {
+            using (Stream stream = File.OpenRead(iPath))
+                return (List<T>)new XmlSerializer(typeof(List<T>)).Deserialize(stream);
+        }
+
+        private static CombinedCommodityData NewCombCommodity(SpanInfoFactory iFactory, String iSpanSourceId, String iCode)
+        {
+            return iFactory.CombCommodList[iCode] = new CombinedCommodityData { SpanSourceId = iSpanSourceId, SpanExchCode = iFactory.SpanExchCode, CombCommodCode = iCode };
+        }
+
+        /// <summary>A series of another system's a_span_info row, without its scan risk.</summary>
+        private static SpanPositionData RowToSeries(DataRow iRow)
+        {
+            return new SpanPositionData { SpanExchCode = Convert.ToString(iRow["SPAN_EXCH_CODE"]), SpanProductCode = Convert.ToString(iRow["SPAN_PROD_CODE"]),
+                ContractType = Convert.ToString(iRow["CONTRACT_TYPE"]), ContractPeriod = Convert.ToString(iRow["CONTRACT_PERIOD"]),
+                OptionPeriod = Convert.ToString(iRow["OPTION_PERIOD"]), Strike = Convert.ToDecimal(iRow["STRIKE"]),
+                Delta = Convert.ToDecimal(iRow["DELTA"]), DeltaScale = 1, Price = Convert.ToDecimal(iRow["PRICE"]) };
+        }
+
+        /// <summary>Inter-commodity credits of a source, keyed by priority.</summary>
+        private void AddInterCommodCredit(String iSpanSourceId, InterCommodSpreadCredit iCredit)
+        {
+            if (!InterCommodCreditCache.ContainsKey(iSpanSourceId))
+                InterCommodCreditCache[iSpanSourceId] = new SortedList<String, InterCommodSpreadCredit>();
+            InterCommodCreditCache[iSpanSourceId][((Int32)iCredit.Priority).ToString("D4")] = iCredit;
+        }
+
+        /// <summary>Deletes the rows of every RSK_SPAN_REC* table, all or those of one source.</summary>
+        private static Int32 DeleteRskRows(String iSpanSourceId)
+        {
+            EntityStore store = new EntityStore(DbConnection);
+            return typeof(RSK_SPAN_REC).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(RSK_SPAN_REC)) && t.Name.StartsWith("RSK_SPAN_REC"))
+                .Sum(t => store.Delete(t, iSpanSourceId));
+        }
         #endregion       
     
         #region Support Methods
@@ -249,19 +511,22 @@ namespace lib.span.SpanInfo
         /// </summary>
         public decimal GetMaxDecimalValue(decimal[] aValues)
         {
-            return new decimal();
+            return aValues.Length == 0 ? new decimal() : aValues.Max();
         }
 
         public void SetSpanCtrlList(List<RSK_SPAN_CTRL> aList)
         {
+            spanCtrlList = aList;
         }
 
         public void SetOrgMastList(List<RSK_ORGMAST_CTRL> aList)
         {
+            orgMastList = aList;
         }
 
         public void SetExchSpanInfoList(List<RSK_SPAN_EXCH_INFO> aList)
         {
+            exchInfoList = aList;
         }
 
         /// <summary>
@@ -269,28 +534,80 @@ namespace lib.span.SpanInfo
         /// </summary>
         public void StreamCopy(Stream input, Stream output)
         {
+            input.CopyTo(output);
         }
 
         public void FenmezoConstructSpanInfoData(DataTable a_span_info, DataTable a_span_intraspread, DataTable a_span_intraspread_param, double a_span_multiplier)
         {
+            decimal multiplier = (decimal)a_span_multiplier;
+            foreach (DataRow row in a_span_info.Rows)
+            {
+                SpanPositionData series = RowToSeries(row);
+                String prod = series.SpanProductCode, code = Convert.ToString(row["COMB_COMMOD_CODE"]);
+                if (!spanFactoryCache.ContainsKey(series.SpanExchCode))
+                    spanFactoryCache[series.SpanExchCode] = new SpanInfoFactory(series.SpanExchCode);
+                SpanInfoFactory factory = spanFactoryCache[series.SpanExchCode];
+                CombinedCommodityData comb = factory.CombCommodList.ContainsKey(code) ? factory.CombCommodList[code]
+                    : NewCombCommodity(factory, Convert.ToString(row["SPAN_SOURCE_ID"]), code);
+                comb.ShortOptionMinRate = Convert.ToDecimal(row["SOM_RATE"]);
+                factory.ProductList[prod] = comb;
+                factory.ValueFactorList[prod] = Convert.ToDecimal(row["VALUE_FACTOR"]);
+                factory.PriceScanList[prod] = Convert.ToDecimal(row["PRICE_SCAN"]) * multiplier;
+                series.ScanRisk = Convert.ToString(row["SCAN_RISK"]).Split(',').Select(v => decimal.Parse(v, CultureInfo.InvariantCulture) * multiplier).ToArray();
+                factory.SeriesList[series.SeriesKey] = series;
+                storedSpan[Convert.ToString(row["PRODUCT_ID"])] = row;
+            }
+            foreach (DataRow row in a_span_intraspread.Rows)
+                spanFactoryCache[Convert.ToString(row["SPAN_EXCH_CODE"])].CombCommodList[Convert.ToString(row["COMB_COMMOD_CODE"])].IntraSpreadChrgList.Add(
+                    new IntraCommodSpreadChrg { Priority = Convert.ToDecimal(row["PRIORITY"]), TierA = Convert.ToString(row["TIER_A"]),
+                        TierB = Convert.ToString(row["TIER_B"]), ChargeRate = Convert.ToDecimal(row["CHARGE_RATE"]) });
+            foreach (DataRow row in a_span_intraspread_param.Rows)
+                spanFactoryCache[Convert.ToString(row["SPAN_EXCH_CODE"])].CombCommodList[Convert.ToString(row["COMB_COMMOD_CODE"])].IntraMonthList.Add(
+                    new IntraCommodMonth { Tier = Convert.ToString(row["TIER"]), StartPeriod = Convert.ToString(row["START_PERIOD"]),
+                        EndPeriod = Convert.ToString(row["END_PERIOD"]) });
         }        
 
         public void FenmezoConstructInterCommodSprdCredit(DataTable a_intercom_sprd_crdit)
         {
+            foreach (IGrouping<String, DataRow> legs in a_intercom_sprd_crdit.Rows.Cast<DataRow>().GroupBy(r => r["SPAN_SOURCE_ID"] + "|" + r["PRIORITY"]))
+            {
+                DataRow first = legs.First();
+                InterCommodSpreadCredit credit = new InterCommodSpreadCredit { SPAN_SOURCE_ID = Convert.ToString(first["SPAN_SOURCE_ID"]),
+                    Priority = Convert.ToDecimal(first["PRIORITY"]), CreditRate = Convert.ToDecimal(first["CREDIT_RATE"]) };
+                foreach (DataRow leg in legs)
+                {
+                    credit.LegExchCode.Add(Convert.ToString(leg["LEG_EXCH_CODE"]));
+                    credit.LegCombCommod.Add(Convert.ToString(leg["LEG_COMB_COMMOD"]));
+                    credit.LegDeltaRatio.Add(Convert.ToDecimal(leg["LEG_DELTA_RATIO"]));
+                }
+                AddInterCommodCredit(credit.SPAN_SOURCE_ID, credit);
+            }
         }
 
         public void PelvodexConstructRefPrice(DataTable a_ref_price)
         {
+            foreach (DataRow row in a_ref_price.Rows)
+                if (storedSpan.ContainsKey(Convert.ToString(row["PRODUCT_ID"])))
+                {
+                    SpanPositionData series = RowToSeries(storedSpan[Convert.ToString(row["PRODUCT_ID"])]);
+                    spanFactoryCache[series.SpanExchCode].SeriesList[series.SeriesKey].Price = Convert.ToDecimal(row["REF_PRICE"]);
+                }
         }
 
         public void FenmezoConstructCCY(DataTable a_ccy)
         {
+            foreach (DataRow row in a_ccy.Rows)
+            {
+                CCYRate rate = new CCYRate { FromCCY = Convert.ToString(row["FROM_CCY"]), ToCCY = Convert.ToString(row["TO_CCY"]), Rate = Convert.ToDecimal(row["RATE"]) };
+                AllCcyRateCache[rate.FromCCY + rate.ToCCY] = rate;
+            }
+            SetBaseCCY(BaseCCY);
         }
 
         
         public bool IsContainSPANItem(string a_product_id)
         {
-            return true;
+            return storedSpan.ContainsKey(a_product_id);
         }
                 
 
@@ -298,7 +615,10 @@ namespace lib.span.SpanInfo
         /// Changes BaseCCY for every instance, because the field is static.
         /// </summary>
         public void SetBaseCCY(string a_baseCCY)
-        {            
+        {
+            BaseCCY = a_baseCCY;
+            foreach (CCYRate rate in AllCcyRateCache.Values.ToList())
+                ReConstructCCYPair(rate.FromCCY);
         }
 
         /// <summary>
@@ -307,10 +627,20 @@ namespace lib.span.SpanInfo
         /// </summary>
         public void ConstructAllSpanInfo(String a_RiskContrlPath, String a_OrganMastPath, String a_SpanExchInfoPath)
         {
+            SetSpanCtrlList(ReadControlFile<RSK_SPAN_CTRL>(a_RiskContrlPath));
+            SetOrgMastList(ReadControlFile<RSK_ORGMAST_CTRL>(a_OrganMastPath));
+            SetExchSpanInfoList(ReadControlFile<RSK_SPAN_EXCH_INFO>(a_SpanExchInfoPath));
+            ReadAllSpanFiles();
         }
         
         public void ClearAllSpanInfo()
         {
+            spanCtrlCache.Clear();
+            spanFactoryCache.Clear();
+            InterCommodCreditCache.Clear();
+            AllCcyRateCache.Clear();
+            storedSpan.Clear();
+            DataLoaded = false;
         }
         #endregion
     }
