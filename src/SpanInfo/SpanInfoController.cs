@@ -617,8 +617,8 @@ namespace lib.span.SpanInfo
         public void SetBaseCCY(string a_baseCCY)
         {
             BaseCCY = a_baseCCY;
-            foreach (CCYRate rate in AllCcyRateCache.Values.ToList())
-                ReConstructCCYPair(rate.FromCCY);
+            foreach (String ccy in AllCcyRateCache.Values.SelectMany(r => new[] { r.FromCCY, r.ToCCY }).Distinct().ToList())
+                ReConstructCCYPair(ccy);
         }
 
         /// <summary>
