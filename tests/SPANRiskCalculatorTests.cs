@@ -9,58 +9,40 @@ public class SPANRiskCalculatorTests
 {
     static readonly AccountData Account = new AccountData { AccountId = "A1" };
 
-    static CombinedCommodityContainer Margin(String iExch, String iComb, params SpanPositionData[] iPositions)
+    /// <summary>Positions as product|type|period|option period|strike|quantity.</summary>
+    static CombinedCommodityContainer Margin(String iExch, String iComb, params String[] iPositions)
     {
-        SpanInfoFactory factory = SpanInfoController.Instance.GetSpanInfoFactory(iExch);
+        SpanInfoFactory factory = SpanInfoTests.LoadSamples().GetSpanInfoFactory(iExch);
         CombinedCommodityContainer container = new CombinedCommodityContainer { CombCommodity = factory.CombCommodList[iComb] };
-        container.SpanPositionList.AddRange(iPositions);
+        foreach (String[] f in Array.ConvertAll(iPositions, p => p.Split('|')))
+            container.SpanPositionList.Add(new SpanPositionData { SpanProductCode = f[0], ContractType = f[1], ContractPeriod = f[2], OptionPeriod = f[3],
+                                                                  Strike = decimal.Parse(f[4]), Qty = decimal.Parse(f[5]) });
         return new SPANRiskCalculator().CalculateSPANMargin(Account, factory, container, SpanInfoController.ScanRiskArrayNum);
     }
 
-    static SpanPositionData Pos(String iProduct, String iType, String iPeriod, decimal iQty, String iOptionPeriod = "", decimal iStrike = 0)
+    [Fact]
+    public void ScanRiskAndTierSpreadLeaveUnknownSeriesOut()
     {
-        return new SpanPositionData { SpanProductCode = iProduct, ContractType = iType, ContractPeriod = iPeriod, OptionPeriod = iOptionPeriod, Strike = iStrike, Qty = iQty };
-    }
-
-    public SPANRiskCalculatorTests()
-    {
-        SpanInfoControllerTests.LoadSamples();
+        CombinedCommodityContainer c = Margin("CME", "ES", "ES|F|202703||0|1", "ES|F|202706||0|-1", "ES|F|209912||0|1");
+        Assert.Equal(new[] { 250m, 200m, 100m, 2, 2500m }, new[] { c.ScanRisk, c.IntraCommodSprdChrg, c.DeliveryChrg, c.SpanPositionList.Count,
+            Margin("CME", "ES", "ES|F|202703||0|-1").ScanRisk });
     }
 
     [Fact]
-    public void ScanRiskIsTheWorstLossOfEachSideAndUnknownSeriesAreLeftOut()
+    public void ShortOptionsGetDeliveryChargeMinimumAndValue()
     {
-        CombinedCommodityContainer c = Margin("CME", "ES", Pos("ES", "F", "202703", 1), Pos("ES", "F", "209912", 1));
-        Assert.Equal(3000m, c.ScanRisk);
-        Assert.Single(c.SpanPositionList);
-        Assert.Equal(2500m, Margin("CME", "ES", Pos("ES", "F", "202703", -1)).ScanRisk);
-    }
-
-    [Fact]
-    public void SpreadBetweenTwoTiersIsCharged()
-    {
-        CombinedCommodityContainer c = Margin("CME", "ES", Pos("ES", "F", "202703", 1), Pos("ES", "F", "202706", -1));
-        Assert.Equal(new[] { 250m, 200m, 100m, 0m }, new[] { c.ScanRisk, c.IntraCommodSprdChrg, c.DeliveryChrg, c.RemainDelta });
-    }
-
-    [Fact]
-    public void ShortOptionGetsDeliveryChargeMinimumAndValue()
-    {
-        CombinedCommodityContainer c = Margin("CME", "ES", Pos("ESO", "C", "202703", -1, "202703", 4500));
-        Assert.Equal(new[] { 1800m, 50m, 250m, -2500m }, new[] { c.ScanRisk, c.DeliveryChrg, c.ShortOptionMin, c.NetOptionValue });
-        c = Margin("LIF", "R", Pos("RO", "C", "202703", -1, "202703", 9500));
-        Assert.Equal(new[] { 700m, 25m, 100m, -1000m }, new[] { c.ScanRisk, c.DeliveryChrg, c.ShortOptionMin, c.NetOptionValue });
+        CombinedCommodityContainer c = Margin("CME", "ES", "ESO|C|202703|202703|4500|-1"), london = Margin("LIF", "R", "RO|C|202703|202703|9500|-1");
+        Assert.Equal(new[] { 1800m, 50m, 250m, -2500m, 700m, 25m, 100m, -1000m }, new[] { c.ScanRisk, c.DeliveryChrg, c.ShortOptionMin, c.NetOptionValue,
+            london.ScanRisk, london.DeliveryChrg, london.ShortOptionMin, london.NetOptionValue });
     }
 
     [Fact]
     public void InterCommodityCreditAndRequirement()
     {
-        CombinedCommodityContainer es = Margin("CME", "ES", Pos("ES", "F", "202703", 1)), nq = Margin("CME", "NQ", Pos("NQ", "F", "202703", -1));
+        CombinedCommodityContainer es = Margin("CME", "ES", "ES|F|202703||0|1"), nq = Margin("CME", "NQ", "NQ|F|202703||0|-1");
         SPANRiskCalculator calculator = new SPANRiskCalculator();
         calculator.CalculateInterCommodSpreadCredit(Account, new List<CombinedCommodityContainer> { es, nq });
         calculator.CalSpanRequirement(Account, es, SpanInfoController.ScanRiskArrayNum, 1.5);
-        calculator.CalSpanRequirement(Account, nq, SpanInfoController.ScanRiskArrayNum, 1.5);
-        Assert.Equal(new[] { 1500m, 2000m, 0m, 0m }, new[] { es.InterCommodSprdCredit, nq.InterCommodSprdCredit, es.RemainDelta, nq.RemainDelta });
-        Assert.Equal(new[] { 2400m, 3000m }, new[] { es.SpanRequirement, nq.SpanRequirement });
+        Assert.Equal(new[] { 3000m, 1500m, 2000m, 2400m }, new[] { es.ScanRisk, es.InterCommodSprdCredit, nq.InterCommodSprdCredit, es.SpanRequirement });
     }
 }

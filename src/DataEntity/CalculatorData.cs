@@ -11,7 +11,6 @@ namespace lib.span.DataEntity
         public decimal Strike, Qty, Delta, DeltaScale, Price;
         public decimal[] ScanRisk;
 
-        /// <summary>Names the series the same way for a file, a DataTable and a caller.</summary>
         public String SeriesKey
         {
             get { return SpanProductCode + "|" + ContractType + "|" + ContractPeriod + "|" + OptionPeriod + "|" + (Int64)Strike; }
@@ -35,26 +34,10 @@ namespace lib.span.DataEntity
     }
 
     public class IntraCommodMonth { public String Tier, StartPeriod, EndPeriod; }
+    public class IntraCommodSpreadChrg : RSK_SPAN_REC { public String TierA, TierB; public decimal Priority, ChargeRate; }
+    public class IntraCommodDeltaByTier { public String Tier; public decimal LongDelta, ShortDelta; }
+    public class IntraCommodDeltaByContractPeriod { public String ContractPeriod; public decimal FutPriceScanRange, PosDelta, ComboDelta; }
 
-    public class IntraCommodSpreadChrg : RSK_SPAN_REC
-    {
-        public String TierA, TierB;
-        public decimal Priority, ChargeRate;
-    }
-
-    public class IntraCommodDeltaByTier
-    {
-        public String Tier;
-        public decimal LongDelta, ShortDelta;
-    }
-
-    public class IntraCommodDeltaByContractPeriod
-    {
-        public String ContractPeriod;
-        public decimal FutPriceScanRange, PosDelta, ComboDelta;
-    }
-
-    /// <summary>Legs are parallel lists; a side A leg has a positive ratio, a side B leg a negative one.</summary>
     public class InterCommodSpreadCredit : RSK_SPAN_REC
     {
         public decimal Priority, CreditRate;
@@ -62,9 +45,5 @@ namespace lib.span.DataEntity
         public List<decimal> LegDeltaRatio = new List<decimal>();
     }
 
-    public class CCYRate : RSK_SPAN_REC
-    {
-        public String FromCCY, ToCCY;
-        public decimal Rate;
-    }
+    public class CCYRate : RSK_SPAN_REC { public String FromCCY, ToCCY; public decimal Rate; }
 }

@@ -26,18 +26,16 @@ namespace lib.span.RiskControl {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CombinedCommodityContainer CalculateSPANMargin(AccountData iAccount, SpanInfoFactory iSpanInfoFactory,
                                                CombinedCommodityContainer iCombCommod, int iWorstCase) {
-            iCombCommod.SpanPositionList.RemoveAll(p => {
-                if (!iSpanInfoFactory.SeriesList.ContainsKey(p.SeriesKey)) {
+            foreach (SpanPositionData p in iCombCommod.SpanPositionList.ToList()) {
+                SpanPositionData series;
+                if (iSpanInfoFactory.SeriesList.TryGetValue(p.SeriesKey, out series)) {
+                    p.ScanRisk = series.ScanRisk;
+                    p.Delta = series.Delta;
+                    p.DeltaScale = series.DeltaScale;
+                    p.Price = series.Price;
+                } else if (iCombCommod.SpanPositionList.Remove(p))
                     Logger.WriteError("Account " + iAccount.AccountId + ": no SPAN series " + p.SeriesKey);
-                    return true;
-                }
-                SpanPositionData series = iSpanInfoFactory.SeriesList[p.SeriesKey];
-                p.ScanRisk = series.ScanRisk;
-                p.Delta = series.Delta;
-                p.DeltaScale = series.DeltaScale;
-                p.Price = series.Price;
-                return false;
-            });
+            }
             CalScanRisk(iAccount, iSpanInfoFactory, iCombCommod, iWorstCase);
             CalIntraCommodSprdChrg(iAccount, iSpanInfoFactory, iCombCommod, iWorstCase);
             CalDeliveryChrg(iAccount, iSpanInfoFactory, iCombCommod, iWorstCase);
@@ -51,14 +49,10 @@ namespace lib.span.RiskControl {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CalculateInterCommodSpreadCredit(AccountData iAccount, List<CombinedCommodityContainer> iCombCommodList){
-            foreach (string sourceId in iCombCommodList.Select(c => c.CombCommodity.SpanSourceId).Distinct().ToList()) {
-                if (!spanInfoCtrl.InterCommodCreditCache.ContainsKey(sourceId))
-                    continue;
+            foreach (string sourceId in iCombCommodList.Select(c => c.CombCommodity.SpanSourceId).Distinct().Where(spanInfoCtrl.InterCommodCreditCache.ContainsKey).ToList())
                 foreach (InterCommodSpreadCredit sprdCr in spanInfoCtrl.InterCommodCreditCache[sourceId].Values)
                     foreach (decimal side in new decimal[] { 1, -1 })
-                        ConsumeSprdCrDelta(sourceId, sprdCr, iCombCommodList, side, 0, 0,
-                                           GetSprdCrDelta(sourceId, sprdCr, iCombCommodList, side, 0, 0));
-            }
+                        ConsumeSprdCrDelta(sourceId, sprdCr, iCombCommodList, side, 0, 0, GetSprdCrDelta(sourceId, sprdCr, iCombCommodList, side, 0, 0));
         }
 
         /// <summary>
@@ -67,9 +61,8 @@ namespace lib.span.RiskControl {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CalSpanRequirement(AccountData iAccount, CombinedCommodityContainer iCombCommod, int iWorstCase, double dClientMarginMultiplier) {
-            iCombCommod.SpanRequirement = Math.Max(iCombCommod.ScanRisk + iCombCommod.IntraCommodSprdChrg + iCombCommod.DeliveryChrg
-                                                   - iCombCommod.InterCommodSprdCredit, iCombCommod.ShortOptionMin)
-                                          * (decimal)dClientMarginMultiplier - iCombCommod.NetOptionValue;
+            iCombCommod.SpanRequirement = Math.Max(iCombCommod.ScanRisk + iCombCommod.IntraCommodSprdChrg + iCombCommod.DeliveryChrg - iCombCommod.InterCommodSprdCredit,
+                                                   iCombCommod.ShortOptionMin) * (decimal)dClientMarginMultiplier - iCombCommod.NetOptionValue;
         }
 
         /// <summary>
@@ -98,19 +91,8 @@ namespace lib.span.RiskControl {
             decimal comboDelta = periods.Sum(d => Math.Abs(d.ComboDelta));
             iCombCommod.WeightedPriceRisk = comboDelta == 0 ? 0 : periods.Sum(d => Math.Abs(d.PosDelta * d.FutPriceScanRange)) / comboDelta;
             iCombCommod.RemainDelta = periods.Sum(d => d.ComboDelta);
-            List<IntraCommodDeltaByTier> tiers = new List<IntraCommodDeltaByTier>();
-            foreach (IntraCommodDeltaByContractPeriod d in periods) {
-                string tier = GetMonthTier(iSpanInfoFactory.SpanExchCode, comb.CombCommodCode, comb.IntraMonthList, d.ContractPeriod);
-                if (tier == null)
-                    continue;
-                IntraCommodDeltaByTier byTier = tiers.Find(t => t.Tier == tier);
-                if (byTier == null)
-                    tiers.Add(byTier = new IntraCommodDeltaByTier { Tier = tier });
-                if (d.ComboDelta > 0)
-                    byTier.LongDelta += d.ComboDelta;
-                else
-                    byTier.ShortDelta -= d.ComboDelta;
-            }
+            List<IntraCommodDeltaByTier> tiers = periods.GroupBy(d => GetMonthTier(iSpanInfoFactory.SpanExchCode, comb.CombCommodCode, comb.IntraMonthList, d.ContractPeriod))
+                .Where(g => g.Key != null).Select(g => new IntraCommodDeltaByTier { Tier = g.Key, LongDelta = g.Sum(d => Math.Max(d.ComboDelta, 0)), ShortDelta = g.Sum(d => Math.Max(-d.ComboDelta, 0)) }).ToList();
             iCombCommod.IntraCommodSprdChrg = 0;
             foreach (IntraCommodSpreadChrg sprdChrg in ConstructSpreadTierChrgList(comb, tiers))
                 foreach (decimal side in new decimal[] { 1, -1 }) {
@@ -140,8 +122,7 @@ namespace lib.span.RiskControl {
         private void ComboOrderMaxDeltaTrailS1(SpanInfoFactory iSpanInfoFactory, List<IntraCommodDeltaByContractPeriod> iDeltaByContractPeriod,
                                                             List<SpanPositionData> iSpanPositionList, int iWorstCase) {
             foreach (SpanPositionData p in iSpanPositionList.Where(p => p.ContractType == "F"))
-                ConstructDeltaByContractPeriod(iDeltaByContractPeriod, p.ContractPeriod, GetFuturePriceScan(iSpanInfoFactory, p.SpanProductCode),
-                                               p.Qty * p.Delta, p.Qty * p.Delta * p.DeltaScale);
+                ConstructDeltaByContractPeriod(iDeltaByContractPeriod, p.ContractPeriod, GetFuturePriceScan(iSpanInfoFactory, p.SpanProductCode), p.Qty * p.Delta, p.Qty * p.Delta * p.DeltaScale);
         }
 
         /// <summary>
@@ -151,8 +132,7 @@ namespace lib.span.RiskControl {
         private void ComboOrderMaxDeltaTrailS2(SpanInfoFactory iSpanInfoFactory, List<IntraCommodDeltaByContractPeriod> iDeltaByContractPeriod,
                                                             List<SpanPositionData> iSpanPositionList, int iWorstCase) {
             foreach (SpanPositionData p in iSpanPositionList.Where(p => p.ContractType != "F"))
-                ConstructDeltaByContractPeriod(iDeltaByContractPeriod, p.ContractPeriod, GetFuturePriceScan(iSpanInfoFactory, p.SpanProductCode),
-                                               p.Qty * p.Delta, p.Qty * p.Delta * p.DeltaScale);
+                ConstructDeltaByContractPeriod(iDeltaByContractPeriod, p.ContractPeriod, GetFuturePriceScan(iSpanInfoFactory, p.SpanProductCode), p.Qty * p.Delta, p.Qty * p.Delta * p.DeltaScale);
         }
 
         /// <summary>
@@ -190,8 +170,7 @@ namespace lib.span.RiskControl {
         private string GetMonthTier(string iSpanFactoryName, string iCombinedCommodCode, List<IntraCommodMonth> iIntraMonthList, string iContractPeriod) {
             // A null result means the contract period matched no month tier, so callers must
             // handle null before using it as a tier key.
-            IntraCommodMonth month = iIntraMonthList.Find(m => string.CompareOrdinal(iContractPeriod, m.StartPeriod) >= 0
-                                                            && string.CompareOrdinal(iContractPeriod, m.EndPeriod) <= 0);
+            IntraCommodMonth month = iIntraMonthList.Find(m => string.CompareOrdinal(iContractPeriod, m.StartPeriod) >= 0 && string.CompareOrdinal(iContractPeriod, m.EndPeriod) <= 0);
             if (month == null)
                 return null;
             return month.Tier;
@@ -203,8 +182,7 @@ namespace lib.span.RiskControl {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<IntraCommodSpreadChrg> ConstructSpreadTierChrgList(CombinedCommodityData iCombCommodity, List<IntraCommodDeltaByTier> iSprdDeltaList) {
-            return iCombCommodity.IntraSpreadChrgList.Where(c => iSprdDeltaList.Exists(t => t.Tier == c.TierA) && iSprdDeltaList.Exists(t => t.Tier == c.TierB))
-                                                     .OrderBy(c => c.Priority).ToList();
+            return iCombCommodity.IntraSpreadChrgList.Where(c => iSprdDeltaList.Exists(t => t.Tier == c.TierA) && iSprdDeltaList.Exists(t => t.Tier == c.TierB)).OrderBy(c => c.Priority).ToList();
         }
 
         /// <summary>
@@ -214,8 +192,7 @@ namespace lib.span.RiskControl {
         private void CalDeliveryChrg(AccountData iAccount, SpanInfoFactory iSpanInfoFactory,
                                                         CombinedCommodityContainer iCombCommod, int iWorstCase) {
             CombinedCommodityData comb = iCombCommod.CombCommodity;
-            iCombCommod.DeliveryChrg = Math.Abs(iCombCommod.SpanPositionList.Where(p => p.ContractPeriod == comb.DeliveryPeriod)
-                                                           .Sum(p => p.Qty * p.Delta * p.DeltaScale)) * comb.DeliveryChrgRate;
+            iCombCommod.DeliveryChrg = Math.Abs(iCombCommod.SpanPositionList.Where(p => p.ContractPeriod == comb.DeliveryPeriod).Sum(p => p.Qty * p.Delta * p.DeltaScale)) * comb.DeliveryChrgRate;
         }
 
         /// <summary>
@@ -225,8 +202,7 @@ namespace lib.span.RiskControl {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CalShortOptionMin(AccountData iAccount, SpanInfoFactory iSpanInfoFactory,
                                                     CombinedCommodityContainer iCombCommod, int iWorstCase) {
-            iCombCommod.ShortOptionMin = -iCombCommod.SpanPositionList.Where(p => p.ContractType != "F" && p.Qty < 0).Sum(p => p.Qty)
-                                         * iCombCommod.CombCommodity.ShortOptionMinRate;
+            iCombCommod.ShortOptionMin = -iCombCommod.SpanPositionList.Where(p => p.ContractType != "F" && p.Qty < 0).Sum(p => p.Qty) * iCombCommod.CombCommodity.ShortOptionMinRate;
         }
 
         /// <summary>
@@ -260,14 +236,12 @@ namespace lib.span.RiskControl {
                                     int iDeltaSelector, int iWorseCaseNo) {
             return Enumerable.Range(0, iSprdCr.LegDeltaRatio.Count).Select(i => {
                 CombinedCommodityContainer leg = GetLegContainer(iSpandSourceId, iSprdCr, iCombCommodList, i);
-                decimal ratio = iSprdCr.LegDeltaRatio[i];
-                return leg == null ? 0 : Math.Max(0, leg.RemainDelta * iDeltaSideFactor * Math.Sign(ratio)) / Math.Abs(ratio);
+                return leg == null ? 0 : Math.Max(0, leg.RemainDelta * iDeltaSideFactor * Math.Sign(iSprdCr.LegDeltaRatio[i])) / Math.Abs(iSprdCr.LegDeltaRatio[i]);
             }).DefaultIfEmpty(0).Min();
         }
 
         /// <summary>
-        /// Consumes iConsumeDelta across the combined commodity list for each credit leg, and adds
-        /// each leg's credit to its container.
+        /// Consumes iConsumeDelta across the combined commodity list for each credit leg.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ConsumeSprdCrDelta(string iSpandSourceId, InterCommodSpreadCredit iSprdCr,
@@ -292,13 +266,8 @@ namespace lib.span.RiskControl {
             return iSpanInfoFactory.PriceScanList[iSpanProductCode];
         }
 
-        /// <summary>
-        /// The account's container of leg iLeg of a credit, or null.
-        /// </summary>
-        private CombinedCommodityContainer GetLegContainer(string iSpandSourceId, InterCommodSpreadCredit iSprdCr,
-                                    List<CombinedCommodityContainer> iCombCommodList, int iLeg) {
-            return iCombCommodList.FirstOrDefault(c => c.CombCommodity.SpanSourceId == iSpandSourceId
-                && c.CombCommodity.SpanExchCode == iSprdCr.LegExchCode[iLeg] && c.CombCommodity.CombCommodCode == iSprdCr.LegCombCommod[iLeg]);
+        private CombinedCommodityContainer GetLegContainer(string iSpandSourceId, InterCommodSpreadCredit iSprdCr, List<CombinedCommodityContainer> iCombCommodList, int iLeg) {
+            return iCombCommodList.FirstOrDefault(c => c.CombCommodity.SpanSourceId == iSpandSourceId && c.CombCommodity.SpanExchCode == iSprdCr.LegExchCode[iLeg] && c.CombCommodity.CombCommodCode == iSprdCr.LegCombCommod[iLeg]);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace lib.span.SpanInfo
             {
                 rec.PROD_CODE.Add(Text(iText, c, 10));
                 rec.PROD_TYPE.Add(Text(iText, c + 10, 3));
-                rec.RISK_DEC_LOC.Add(Num(iText, c + 13, 2, 0));
+                rec.RISK_DEC_LOC.Add(Num(iText, c + 13, 2));
             }
             return rec;
         }
@@ -56,7 +56,7 @@ namespace lib.span.SpanInfo
         public static RSK_SPAN_REC4 GetRec4(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
             return Fill(new RSK_SPAN_REC4 { COMB_COMMOD_CODE = Text(iText, 3, 6), DELIVERY_PERIOD = Text(iText, 15, 6),
-                DELIVERY_CHRG_RATE = Num(iText, 28, 7, 0), SOM_RATE = Num(iText, 63, 7, 0) }, iSpanCtrl, iText);
+                DELIVERY_CHRG_RATE = Num(iText, 28, 7), SOM_RATE = Num(iText, 63, 7) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC5 GetRec5(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
@@ -66,7 +66,7 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC6 GetRec6(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            RSK_SPAN_REC6 rec = Fill(new RSK_SPAN_REC6 { Priority = Num(iText, 6, 4, 0), CreditRate = Num(iText, 10, 7, 6) }, iSpanCtrl, iText);
+            RSK_SPAN_REC6 rec = Fill(new RSK_SPAN_REC6 { Priority = Num(iText, 6, 4), CreditRate = Num(iText, 10, 7, 6) }, iSpanCtrl, iText);
             for (int c = 17; c < 89 && Text(iText, c + 4, 6) != ""; c += 18)
             {
                 rec.LegExchCode.Add(Text(iText, c, 3));
@@ -85,24 +85,24 @@ namespace lib.span.SpanInfo
         {
             RSK_SPAN_REC82 rec = GetRiskArray<RSK_SPAN_REC82>(iSpanCtrl, iText, iFileFormat, 7);
             rec.DELTA = Num(iText, 97, 6, 4);
-            rec.PRICE = Num(iText, 111, 8, 0);
+            rec.PRICE = Num(iText, 111, 8);
             return rec;
         }
 
         public static RSK_SPAN_RECB GetRecB(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_RECB { PROD_CODE = Text(iText, 6, 10), PRICE_SCAN = Num(iText, 53, 5, 0), DELTA_SCALE = Num(iText, 86, 6, 4) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_RECB { PROD_CODE = Text(iText, 6, 10), PRICE_SCAN = Num(iText, 53, 5), DELTA_SCALE = Num(iText, 86, 6, 4) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_RECC GetRecC(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_RECC { COMB_COMMOD_CODE = Text(iText, 3, 6), Priority = Num(iText, 11, 2, 0),
-                ChargeRate = Num(iText, 15, 7, 0), TierA = Text(iText, 24, 2), TierB = Text(iText, 31, 2) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_RECC { COMB_COMMOD_CODE = Text(iText, 3, 6), Priority = Num(iText, 11, 2),
+                ChargeRate = Num(iText, 15, 7), TierA = Text(iText, 24, 2), TierB = Text(iText, 31, 2) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_RECP GetRecP(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_RECP { PROD_CODE = Text(iText, 6, 10), SETTLE_DEC_LOC = Num(iText, 34, 3, 0), VALUE_FACTOR = Num(iText, 42, 14, 7) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_RECP { PROD_CODE = Text(iText, 6, 10), SETTLE_DEC_LOC = Num(iText, 34, 3), VALUE_FACTOR = Num(iText, 42, 14, 7) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_RECT GetRecT(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
@@ -127,12 +127,12 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC14 GetRec14(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            RSK_SPAN_REC14 rec = Fill(new RSK_SPAN_REC14 { Priority = Num(iText, 6, 3, 0), CreditRate = Num(iText, 11, 6, 5) }, iSpanCtrl, iText);
+            RSK_SPAN_REC14 rec = Fill(new RSK_SPAN_REC14 { Priority = Num(iText, 6, 3), CreditRate = Num(iText, 11, 6, 5) }, iSpanCtrl, iText);
             for (int c = 26; c < 70 && Text(iText, c + 3, 3) != ""; c += 11)
             {
                 rec.LegExchCode.Add(Text(iText, c, 3));
                 rec.LegCombCommod.Add(Text(iText, c + 3, 3));
-                rec.LegDeltaRatio.Add(Num(iText, c + 9, 2, 0) * (Text(iText, c + 8, 1) == "B" ? -1 : 1));
+                rec.LegDeltaRatio.Add(Num(iText, c + 9, 2) * (Text(iText, c + 8, 1) == "B" ? -1 : 1));
             }
             return rec;
         }
@@ -154,26 +154,26 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC30 GetRec30(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_REC30 { COMB_COMMOD_CODE = Text(iText, 3, 3), SOM_RATE = Num(iText, 45, 10, 0) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_REC30 { COMB_COMMOD_CODE = Text(iText, 3, 3), SOM_RATE = Num(iText, 45, 10) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC31 GetRec31(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
             RSK_SPAN_REC31 rec = Fill(new RSK_SPAN_REC31(), iSpanCtrl, iText);
-            for (int i = 0, c = 5; i < Num(iText, 3, 2, 0) && Text(iText, c, 2) != ""; i++, c += 18)
+            for (int i = 0, c = 5; i < Num(iText, 3, 2) && Text(iText, c, 2) != ""; i++, c += 18)
                 rec.MONTH_TIERS.Add(new IntraCommodMonth { Tier = Text(iText, c, 2), StartPeriod = Text(iText, c + 2, 6), EndPeriod = Text(iText, c + 10, 6) });
             return rec;
         }
 
         public static RSK_SPAN_REC32 GetRec32(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_REC32 { Priority = Num(iText, 3, 3, 0), ChargeRate = Num(iText, 6, 10, 0),
+            return Fill(new RSK_SPAN_REC32 { Priority = Num(iText, 3, 3), ChargeRate = Num(iText, 6, 10),
                 TierA = Text(iText, 18, 2), TierB = Text(iText, 23, 2) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC33 GetRec33(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_REC33 { DELIVERY_PERIOD = Text(iText, 5, 6), DELIVERY_CHRG_RATE = Num(iText, 23, 10, 0) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_REC33 { DELIVERY_PERIOD = Text(iText, 5, 6), DELIVERY_CHRG_RATE = Num(iText, 23, 10) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC34 GetRec34(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
@@ -194,8 +194,8 @@ namespace lib.span.SpanInfo
         public static RSK_SPAN_REC40 GetRec40(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
             return Fill(new RSK_SPAN_REC40 { CONTRACT_CODE = Text(iText, 3, 3), CONTRACT_TYPE = Text(iText, 6, 1),
-                TICK_DENOMINATOR = Num(iText, 30, 6, 0), MIN_FLUCTUATION = Num(iText, 36, 6, 0),
-                TICK_VALUE = Num(iText, 42, 14, 7), SCAN_RANGE = Num(iText, 76, 7, 0) }, iSpanCtrl, iText);
+                TICK_DENOMINATOR = Num(iText, 30, 6), MIN_FLUCTUATION = Num(iText, 36, 6),
+                TICK_VALUE = Num(iText, 42, 14, 7), SCAN_RANGE = Num(iText, 76, 7) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC50 GetRec50(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
@@ -205,22 +205,21 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC60 GetRec60(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            RSK_SPAN_REC60 rec = Fill(new RSK_SPAN_REC60 { STRIKE = Num(iText, 3, 8, 0), PUT_CALL = Text(iText, 11, 2),
-                PRICE = Num(iText, 18, 8, 0), DELTA = Num(iText, 26, 9, 4) }, iSpanCtrl, iText);
+            RSK_SPAN_REC60 rec = Fill(new RSK_SPAN_REC60 { STRIKE = Num(iText, 3, 8), PUT_CALL = Text(iText, 11, 2),
+                PRICE = Num(iText, 18, 8), DELTA = Num(iText, 26, 9, 4) }, iSpanCtrl, iText);
             for (int c = 35; c < 147 && Text(iText, c, 7) != ""; c += 7)
-                rec.RISK_ARRAY.Add(Num(iText, c, 7, 0));
+                rec.RISK_ARRAY.Add(Num(iText, c, 7));
             return rec;
         }
 
-        /// <summary>Risk array records 81 and 82: series keys and iCount values (Paris positions for UP).</summary>
         private static T GetRiskArray<T>(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat, int iCount) where T : RSK_SPAN_REC81, new()
         {
             bool paris = iFileFormat == "UP";
             T rec = Fill(new T { EXCH_CODE = Text(iText, 3, 3), PROD_CODE = Text(iText, 6, paris ? 12 : 10), PROD_TYPE = Text(iText, 26, 3),
                 PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6), OPT_PERIOD = Text(iText, 39, 6),
-                STRIKE = paris ? Num(iText, 54, 14, 0) : Num(iText, 48, 7, 0) }, iSpanCtrl, iText);
+                STRIKE = paris ? Num(iText, 54, 14) : Num(iText, 48, 7) }, iSpanCtrl, iText);
             for (int i = 0, w = paris ? 9 : 6, c = paris ? 70 : 55; i < iCount && Text(iText, c, w) != ""; i++, c += w)
-                rec.RISK_ARRAY.Add(Num(iText, c, w, 0));
+                rec.RISK_ARRAY.Add(Num(iText, c, w));
             return rec;
         }
 
@@ -231,14 +230,13 @@ namespace lib.span.SpanInfo
             return iRec;
         }
 
-        /// <summary>A text field at 1-based column iCol; a short line is padded first.</summary>
         private static String Text(String iText, int iCol, int iLen)
         {
             return iText.PadRight(iCol + iLen - 1).Substring(iCol - 1, iLen).Trim();
         }
 
         /// <summary>A number with iDecimals implied decimal digits and a leading or trailing sign; blank is zero.</summary>
-        private static decimal Num(String iText, int iCol, int iLen, int iDecimals)
+        private static decimal Num(String iText, int iCol, int iLen, int iDecimals = 0)
         {
             String field = Text(iText, iCol, iLen);
             return field == "" ? 0 : decimal.Parse(field, NumberStyles.Number, CultureInfo.InvariantCulture) / (decimal)Math.Pow(10, iDecimals);

@@ -92,14 +92,14 @@ namespace lib.span.SpanInfo
         /// <summary>Constructs a new controller to get and book RSK span tables. </summary>
         public SpanInfoController()
         {
-            spanCtrlCache           = new SortedDictionary<String, RSK_SPAN_CTRL>();
-            spanFactoryCache        = new SortedDictionary<String, SpanInfoFactory>();
-            InterCommodCreditCache  = new Dictionary<String, SortedList<String, InterCommodSpreadCredit>>();
-            AllCcyRateCache         = new SortedDictionary<String, CCYRate>();
-            orgMastList             = new List<RSK_ORGMAST_CTRL>();
-            exchInfoList            = new List<RSK_SPAN_EXCH_INFO>();
-            spanCtrlList            = new List<RSK_SPAN_CTRL>();
-            ctrlLockObj             = new Object();
+            spanCtrlCache = new SortedDictionary<String, RSK_SPAN_CTRL>();
+            spanFactoryCache = new SortedDictionary<String, SpanInfoFactory>();
+            InterCommodCreditCache = new Dictionary<String, SortedList<String, InterCommodSpreadCredit>>();
+            AllCcyRateCache = new SortedDictionary<String, CCYRate>();
+            orgMastList = new List<RSK_ORGMAST_CTRL>();
+            exchInfoList = new List<RSK_SPAN_EXCH_INFO>();
+            spanCtrlList = new List<RSK_SPAN_CTRL>();
+            ctrlLockObj = new Object();
         }
         #endregion
 
@@ -242,132 +242,115 @@ namespace lib.span.SpanInfo
 
         private Boolean ReadSpanFile(RSK_SPAN_CTRL iSpanCtrl)
         {
+            List<RSK_SPAN_REC> records = ReadRecords(iSpanCtrl);
+            if (records == null)
+                return false;
             SpanInfoFactory factory = null;
             CombinedCommodityData comb = null;
             RSK_SPAN_REC81 rec81 = null;
-            // per product: risk array and settlement price scales, delta scaling factor
-            Dictionary<String, decimal> riskScale = new Dictionary<String, decimal>(), priceScale = new Dictionary<String, decimal>(),
-                                        deltaScale = new Dictionary<String, decimal>();
-            List<RSK_SPAN_REC6> rec6List = new List<RSK_SPAN_REC6>();
-            List<RSK_SPAN_REC14> rec14List = new List<RSK_SPAN_REC14>();
-            try
+            // per product: the scale of risk array values and of prices, and the delta scaling factor
+            Dictionary<String, decimal> riskScale = new Dictionary<String, decimal>(), priceScale = new Dictionary<String, decimal>(), deltaScale = new Dictionary<String, decimal>();
+            foreach (RSK_SPAN_REC rec in records)
             {
-                foreach (RSK_SPAN_REC rec in ReadRecords(iSpanCtrl))
+                String key = null;
+                SpanPositionData series = null;
+                switch (rec)
                 {
-                    String key = null;
-                    SpanPositionData series = null;
-                    switch (rec)
-                    {
-                        case CCYRate r:
-                            AllCcyRateCache[r.FromCCY + r.ToCCY] = r;
-                            break;
-                        case RSK_SPAN_REC1 r:
-                            factory = spanFactoryCache[r.EXCH_ACRONYM] = new SpanInfoFactory(r.EXCH_ACRONYM);
-                            break;
-                        case RSK_SPAN_REC20 r:
-                            m_ExchangeDtlsObj = r;
-                            factory = spanFactoryCache[r.EXCH_CODE] = new SpanInfoFactory(r.EXCH_CODE);
-                            break;
-                        case RSK_SPAN_RECP r:
-                            priceScale[key = r.PROD_CODE] = (decimal)Math.Pow(10, -(double)r.SETTLE_DEC_LOC);
-                            factory.ValueFactorList[key] = r.VALUE_FACTOR;
-                            break;
-                        case RSK_SPAN_REC2 r:
-                            comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
-                            for (int i = 0; i < r.PROD_CODE.Count; i++)
-                            {
-                                factory.ProductList[r.PROD_CODE[i]] = comb;
-                                riskScale[r.PROD_CODE[i]] = (decimal)Math.Pow(10, -(double)r.RISK_DEC_LOC[i]);
-                            }
-                            break;
-                        case RSK_SPAN_REC3 r:
-                            factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
-                            break;
-                        case RSK_SPAN_REC4 r:
-                            comb = factory.CombCommodList[key = r.COMB_COMMOD_CODE];
-                            comb.DeliveryPeriod = r.DELIVERY_PERIOD;
-                            comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
-                            comb.ShortOptionMinRate = r.SOM_RATE;
-                            break;
-                        case RSK_SPAN_RECC r:
-                            factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
-                            break;
-                        case RSK_SPAN_RECB r:
-                            factory.PriceScanList[key = r.PROD_CODE] = r.PRICE_SCAN * priceScale[key] * factory.ValueFactorList[key];
-                            deltaScale[key] = r.DELTA_SCALE;
-                            break;
-                        case RSK_SPAN_REC82 r:
-                            decimal scale = riskScale[key = r.PROD_CODE];
-                            series = new SpanPositionData { SpanProductCode = key, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
-                                ContractPeriod = r.FUT_PERIOD, OptionPeriod = r.OPT_PERIOD, Strike = r.STRIKE, Delta = r.DELTA,
-                                ScanRisk = rec81.RISK_ARRAY.Concat(r.RISK_ARRAY).Select(v => v * scale).ToArray(),
-                                DeltaScale = deltaScale[key], Price = r.PRICE * priceScale[key] };
-                            break;
-                        case RSK_SPAN_REC81 r:
-                            rec81 = r;
-                            key = r.PROD_CODE;
-                            break;
-                        case RSK_SPAN_REC6 r:
-                            rec6List.Add(r);
-                            break;
-                        case RSK_SPAN_REC14 r:
-                            rec14List.Add(r);
-                            break;
-                        case RSK_SPAN_REC30 r:
-                            m_CombinedContractDtlsObj = r;
-                            comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
-                            comb.ShortOptionMinRate = r.SOM_RATE;
-                            break;
-                        case RSK_SPAN_REC31 r:
-                            comb.IntraMonthList.AddRange(r.MONTH_TIERS);
-                            key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
-                            break;
-                        case RSK_SPAN_REC32 r:
-                            comb.IntraSpreadChrgList.Add(r);
-                            key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
-                            break;
-                        case RSK_SPAN_REC33 r:
-                            comb.DeliveryPeriod = r.DELIVERY_PERIOD;
-                            comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
-                            key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
-                            break;
-                        case RSK_SPAN_REC40 r:
-                            m_ContractDtlsObj = r;
-                            factory.ProductList[key = r.CONTRACT_CODE] = comb;
-                            factory.ValueFactorList[key] = r.TICK_VALUE / r.MIN_FLUCTUATION;
-                            factory.PriceScanList[key] = r.SCAN_RANGE * factory.ValueFactorList[key];
-                            break;
-                        case RSK_SPAN_REC50 r:
-                            m_ContractExpiryDtlsObj = r;
-                            key = m_ContractDtlsObj.CONTRACT_CODE;
-                            break;
-                        case RSK_SPAN_REC60 r:
-                            series = new SpanPositionData { SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE,
-                                ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL, ContractPeriod = m_ContractExpiryDtlsObj.EXPIRY_PERIOD,
-                                OptionPeriod = r.PUT_CALL == "" ? "" : m_ContractExpiryDtlsObj.EXPIRY_PERIOD, Strike = r.STRIKE, Delta = r.DELTA,
-                                ScanRisk = r.RISK_ARRAY.ToArray(), DeltaScale = 1, Price = r.PRICE / m_ContractDtlsObj.TICK_DENOMINATOR };
-                            break;
-                    }
-                    if (series != null)
-                    {
-                        series.SpanExchCode = factory.SpanExchCode;
-                        factory.SeriesList[series.SeriesKey] = series;
-                    }
-                    if (key != null)
-                    {
-                        if (!factory.RecordList.ContainsKey(key))
-                            factory.RecordList[key] = new List<Object>();
-                        factory.RecordList[key].Add(rec);
-                    }
+                    case CCYRate r:
+                        AllCcyRateCache[r.FromCCY + r.ToCCY] = r;
+                        break;
+                    case RSK_SPAN_REC1 r:
+                        factory = spanFactoryCache[r.EXCH_ACRONYM] = new SpanInfoFactory(r.EXCH_ACRONYM);
+                        break;
+                    case RSK_SPAN_REC20 r:
+                        m_ExchangeDtlsObj = r;
+                        factory = spanFactoryCache[r.EXCH_CODE] = new SpanInfoFactory(r.EXCH_CODE);
+                        break;
+                    case RSK_SPAN_RECP r:
+                        priceScale[key = r.PROD_CODE] = (decimal)Math.Pow(10, -(double)r.SETTLE_DEC_LOC);
+                        factory.ValueFactorList[key] = r.VALUE_FACTOR;
+                        break;
+                    case RSK_SPAN_REC2 r:
+                        comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                        for (int i = 0; i < r.PROD_CODE.Count; i++)
+                        {
+                            factory.ProductList[r.PROD_CODE[i]] = comb;
+                            riskScale[r.PROD_CODE[i]] = (decimal)Math.Pow(10, -(double)r.RISK_DEC_LOC[i]);
+                        }
+                        break;
+                    case RSK_SPAN_REC3 r:
+                        factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
+                        break;
+                    case RSK_SPAN_REC4 r:
+                        comb = factory.CombCommodList[key = r.COMB_COMMOD_CODE];
+                        comb.DeliveryPeriod = r.DELIVERY_PERIOD;
+                        comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
+                        comb.ShortOptionMinRate = r.SOM_RATE;
+                        break;
+                    case RSK_SPAN_RECC r:
+                        factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
+                        break;
+                    case RSK_SPAN_RECB r:
+                        factory.PriceScanList[key = r.PROD_CODE] = r.PRICE_SCAN * priceScale[key] * factory.ValueFactorList[key];
+                        deltaScale[key] = r.DELTA_SCALE;
+                        break;
+                    case RSK_SPAN_REC82 r:
+                        decimal scale = riskScale[key = r.PROD_CODE];
+                        series = new SpanPositionData { SpanProductCode = key, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL, ContractPeriod = r.FUT_PERIOD,
+                            OptionPeriod = r.OPT_PERIOD, Strike = r.STRIKE, ScanRisk = rec81.RISK_ARRAY.Concat(r.RISK_ARRAY).Select(v => v * scale).ToArray(),
+                            Delta = r.DELTA, DeltaScale = deltaScale[key], Price = r.PRICE * priceScale[key] };
+                        break;
+                    case RSK_SPAN_REC81 r:
+                        rec81 = r;
+                        key = r.PROD_CODE;
+                        break;
+                    case RSK_SPAN_REC30 r:
+                        m_CombinedContractDtlsObj = r;
+                        comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                        comb.ShortOptionMinRate = r.SOM_RATE;
+                        break;
+                    case RSK_SPAN_REC31 r:
+                        comb.IntraMonthList.AddRange(r.MONTH_TIERS);
+                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        break;
+                    case RSK_SPAN_REC32 r:
+                        comb.IntraSpreadChrgList.Add(r);
+                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        break;
+                    case RSK_SPAN_REC33 r:
+                        comb.DeliveryPeriod = r.DELIVERY_PERIOD;
+                        comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
+                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        break;
+                    case RSK_SPAN_REC40 r:
+                        m_ContractDtlsObj = r;
+                        factory.ProductList[key = r.CONTRACT_CODE] = comb;
+                        factory.ValueFactorList[key] = r.TICK_VALUE / r.MIN_FLUCTUATION;
+                        factory.PriceScanList[key] = r.SCAN_RANGE * factory.ValueFactorList[key];
+                        break;
+                    case RSK_SPAN_REC50 r:
+                        m_ContractExpiryDtlsObj = r;
+                        key = m_ContractDtlsObj.CONTRACT_CODE;
+                        break;
+                    case RSK_SPAN_REC60 r:
+                        String period = m_ContractExpiryDtlsObj.EXPIRY_PERIOD;
+                        series = new SpanPositionData { SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
+                            ContractPeriod = period, OptionPeriod = r.PUT_CALL == "" ? "" : period, Strike = r.STRIKE, ScanRisk = r.RISK_ARRAY.ToArray(),
+                            Delta = r.DELTA, DeltaScale = 1, Price = r.PRICE / m_ContractDtlsObj.TICK_DENOMINATOR };
+                        break;
                 }
+                if (series != null)
+                {
+                    series.SpanExchCode = factory.SpanExchCode;
+                    factory.SeriesList[series.SeriesKey] = series;
+                }
+                if (key != null && !factory.RecordList.ContainsKey(key))
+                    factory.RecordList[key] = new List<Object>();
+                if (key != null)
+                    factory.RecordList[key].Add(rec);
             }
-            catch (Exception e)
-            {
-                Logger.WriteError("Cannot read SPAN file " + iSpanCtrl.SPAN_FILE_PATH + ": " + e.GetBaseException().Message);
-                return false;
-            }
-            CtrlBuildRec6(iSpanCtrl.SPAN_SOURCE_ID, rec6List);
-            CtrlBuildRec14(iSpanCtrl.SPAN_SOURCE_ID, rec14List);
+            CtrlBuildRec6(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC6>().ToList());
+            CtrlBuildRec14(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC14>().ToList());
             SetBaseCCY(BaseCCY);
             return true;
         }
@@ -396,33 +379,23 @@ namespace lib.span.SpanInfo
 
         private Boolean ReadSpanFileToDB(RSK_SPAN_CTRL iSpanCtrl)
         {
-            try
-            {
-                new EntityStore(DbConnection).Insert(ReadRecords(iSpanCtrl));
-            }
-            catch (Exception e)
-            {
-                Logger.WriteError("Cannot write SPAN file " + iSpanCtrl.SPAN_FILE_PATH + " to the database: " + e.GetBaseException().Message);
-                return false;
-            }
-            return true;
+            List<RSK_SPAN_REC> records = ReadRecords(iSpanCtrl);
+            if (records != null)
+                new EntityStore(DbConnection).Insert(records);
+            return records != null;
         }
 
         private void ReConstructCCYPair(String fromCCY)
         {
-            CCYRate direct = null, inverse = null, leg;
+            CCYRate direct, inverse, leg = null;
             AllCcyRateCache.TryGetValue(fromCCY + BaseCCY, out direct);
             AllCcyRateCache.TryGetValue(BaseCCY + fromCCY, out inverse);
-            if (direct == null && inverse != null)
-                direct = new CCYRate { FromCCY = fromCCY, ToCCY = BaseCCY, Rate = 1 / inverse.Rate };
-            foreach (CCYRate first in AllCcyRateCache.Values.ToList())
-                if (direct == null && first.FromCCY == fromCCY && AllCcyRateCache.TryGetValue(first.ToCCY + BaseCCY, out leg))
-                    direct = new CCYRate { FromCCY = fromCCY, ToCCY = BaseCCY, Rate = first.Rate * leg.Rate };
-            if (direct == null)
+            CCYRate first = AllCcyRateCache.Values.FirstOrDefault(r => r.FromCCY == fromCCY && AllCcyRateCache.TryGetValue(r.ToCCY + BaseCCY, out leg));
+            decimal rate = direct != null ? direct.Rate : inverse != null ? 1 / inverse.Rate : first != null ? first.Rate * leg.Rate : 0;
+            if (rate == 0)
                 return;
-            AllCcyRateCache[fromCCY + BaseCCY] = direct;
-            if (inverse == null)
-                AllCcyRateCache[BaseCCY + fromCCY] = new CCYRate { FromCCY = BaseCCY, ToCCY = fromCCY, Rate = 1 / direct.Rate };
+            AllCcyRateCache[fromCCY + BaseCCY] = direct ?? new CCYRate { FromCCY = fromCCY, ToCCY = BaseCCY, Rate = rate };
+            AllCcyRateCache[BaseCCY + fromCCY] = inverse ?? new CCYRate { FromCCY = BaseCCY, ToCCY = fromCCY, Rate = 1 / rate };
         }
 
         private Boolean CtrlBuildRec6(String iSpanSourceId, List<RSK_SPAN_REC6> iRec6List)
@@ -448,21 +421,25 @@ namespace lib.span.SpanInfo
         }
         
 
-        /// <summary>Every record of a SPAN file, the format record first; a line of no known record is passed over.</summary>
         private static List<RSK_SPAN_REC> ReadRecords(RSK_SPAN_CTRL iSpanCtrl)
         {
             String format = null;
             List<RSK_SPAN_REC> records = new List<RSK_SPAN_REC>();
-            foreach (String line in File.ReadLines(iSpanCtrl.SPAN_FILE_PATH))
+            try
             {
-                if (format == null)
+                foreach (String line in File.ReadLines(iSpanCtrl.SPAN_FILE_PATH))
                 {
-                    records.Add(SpanDataReader.GetRec0(iSpanCtrl, line, out format));
-                    continue;
+                    MethodInfo getRec = typeof(SpanDataReader).GetMethod("GetRec" + line.PadRight(2).Substring(0, 2).Trim());
+                    if (format == null)
+                        records.Add(SpanDataReader.GetRec0(iSpanCtrl, line, out format));
+                    else if (getRec != null)
+                        records.Add((RSK_SPAN_REC)getRec.Invoke(null, new Object[] { iSpanCtrl, line, format }));
                 }
-                MethodInfo getRec = typeof(SpanDataReader).GetMethod("GetRec" + line.PadRight(2).Substring(0, 2).Trim());
-                if (getRec != null)
-                    records.Add((RSK_SPAN_REC)getRec.Invoke(null, new Object[] { iSpanCtrl, line, format }));
+            }
+            catch (Exception e)
+            {
+                Logger.WriteError("Cannot read SPAN file " + iSpanCtrl.SPAN_FILE_PATH + ": " + e.GetBaseException().Message);
+                return null;
             }
             return records;
         }
@@ -478,16 +455,23 @@ namespace lib.span.SpanInfo
             return iFactory.CombCommodList[iCode] = new CombinedCommodityData { SpanSourceId = iSpanSourceId, SpanExchCode = iFactory.SpanExchCode, CombCommodCode = iCode };
         }
 
-        /// <summary>A series of another system's a_span_info row, without its scan risk.</summary>
-        private static SpanPositionData RowToSeries(DataRow iRow)
+        private static String Text(DataRow iRow, String iColumn)
         {
-            return new SpanPositionData { SpanExchCode = Convert.ToString(iRow["SPAN_EXCH_CODE"]), SpanProductCode = Convert.ToString(iRow["SPAN_PROD_CODE"]),
-                ContractType = Convert.ToString(iRow["CONTRACT_TYPE"]), ContractPeriod = Convert.ToString(iRow["CONTRACT_PERIOD"]),
-                OptionPeriod = Convert.ToString(iRow["OPTION_PERIOD"]), Strike = Convert.ToDecimal(iRow["STRIKE"]),
-                Delta = Convert.ToDecimal(iRow["DELTA"]), DeltaScale = 1, Price = Convert.ToDecimal(iRow["PRICE"]) };
+            return Convert.ToString(iRow[iColumn], CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Inter-commodity credits of a source, keyed by priority.</summary>
+        private static decimal Number(DataRow iRow, String iColumn)
+        {
+            return Convert.ToDecimal(iRow[iColumn], CultureInfo.InvariantCulture);
+        }
+
+        private static SpanPositionData RowToSeries(DataRow iRow)
+        {
+            return new SpanPositionData { SpanExchCode = Text(iRow, "SPAN_EXCH_CODE"), SpanProductCode = Text(iRow, "SPAN_PROD_CODE"), ContractType = Text(iRow, "CONTRACT_TYPE"),
+                ContractPeriod = Text(iRow, "CONTRACT_PERIOD"), OptionPeriod = Text(iRow, "OPTION_PERIOD"), Strike = Number(iRow, "STRIKE"),
+                Delta = Number(iRow, "DELTA"), DeltaScale = 1, Price = Number(iRow, "PRICE") };
+        }
+
         private void AddInterCommodCredit(String iSpanSourceId, InterCommodSpreadCredit iCredit)
         {
             if (!InterCommodCreditCache.ContainsKey(iSpanSourceId))
@@ -495,13 +479,12 @@ namespace lib.span.SpanInfo
             InterCommodCreditCache[iSpanSourceId][((Int32)iCredit.Priority).ToString("D4")] = iCredit;
         }
 
-        /// <summary>Deletes the rows of every RSK_SPAN_REC* table, all or those of one source.</summary>
         private static Int32 DeleteRskRows(String iSpanSourceId)
         {
             EntityStore store = new EntityStore(DbConnection);
-            return typeof(RSK_SPAN_REC).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(RSK_SPAN_REC)) && t.Name.StartsWith("RSK_SPAN_REC"))
-                .Sum(t => store.Delete(t, iSpanSourceId));
+            return typeof(RSK_SPAN_REC).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(RSK_SPAN_REC)) && t.Name.StartsWith("RSK_SPAN_REC")).Sum(t => store.Delete(t, iSpanSourceId));
         }
+
         #endregion       
     
         #region Support Methods
@@ -543,64 +526,56 @@ namespace lib.span.SpanInfo
             foreach (DataRow row in a_span_info.Rows)
             {
                 SpanPositionData series = RowToSeries(row);
-                String prod = series.SpanProductCode, code = Convert.ToString(row["COMB_COMMOD_CODE"]);
+                String prod = series.SpanProductCode, code = Text(row, "COMB_COMMOD_CODE");
                 if (!spanFactoryCache.ContainsKey(series.SpanExchCode))
                     spanFactoryCache[series.SpanExchCode] = new SpanInfoFactory(series.SpanExchCode);
                 SpanInfoFactory factory = spanFactoryCache[series.SpanExchCode];
-                CombinedCommodityData comb = factory.CombCommodList.ContainsKey(code) ? factory.CombCommodList[code]
-                    : NewCombCommodity(factory, Convert.ToString(row["SPAN_SOURCE_ID"]), code);
-                comb.ShortOptionMinRate = Convert.ToDecimal(row["SOM_RATE"]);
+                CombinedCommodityData comb = factory.CombCommodList.ContainsKey(code) ? factory.CombCommodList[code] : NewCombCommodity(factory, Text(row, "SPAN_SOURCE_ID"), code);
+                comb.ShortOptionMinRate = Number(row, "SOM_RATE");
                 factory.ProductList[prod] = comb;
-                factory.ValueFactorList[prod] = Convert.ToDecimal(row["VALUE_FACTOR"]);
-                factory.PriceScanList[prod] = Convert.ToDecimal(row["PRICE_SCAN"]) * multiplier;
-                series.ScanRisk = Convert.ToString(row["SCAN_RISK"]).Split(',').Select(v => decimal.Parse(v, CultureInfo.InvariantCulture) * multiplier).ToArray();
+                factory.ValueFactorList[prod] = Number(row, "VALUE_FACTOR");
+                factory.PriceScanList[prod] = Number(row, "PRICE_SCAN") * multiplier;
+                series.ScanRisk = Text(row, "SCAN_RISK").Split(',').Select(v => decimal.Parse(v, CultureInfo.InvariantCulture) * multiplier).ToArray();
                 factory.SeriesList[series.SeriesKey] = series;
-                storedSpan[Convert.ToString(row["PRODUCT_ID"])] = row;
+                storedSpan[Text(row, "PRODUCT_ID")] = row;
             }
             foreach (DataRow row in a_span_intraspread.Rows)
-                spanFactoryCache[Convert.ToString(row["SPAN_EXCH_CODE"])].CombCommodList[Convert.ToString(row["COMB_COMMOD_CODE"])].IntraSpreadChrgList.Add(
-                    new IntraCommodSpreadChrg { Priority = Convert.ToDecimal(row["PRIORITY"]), TierA = Convert.ToString(row["TIER_A"]),
-                        TierB = Convert.ToString(row["TIER_B"]), ChargeRate = Convert.ToDecimal(row["CHARGE_RATE"]) });
+                spanFactoryCache[Text(row, "SPAN_EXCH_CODE")].CombCommodList[Text(row, "COMB_COMMOD_CODE")].IntraSpreadChrgList.Add(new IntraCommodSpreadChrg
+                    { Priority = Number(row, "PRIORITY"), TierA = Text(row, "TIER_A"), TierB = Text(row, "TIER_B"), ChargeRate = Number(row, "CHARGE_RATE") });
             foreach (DataRow row in a_span_intraspread_param.Rows)
-                spanFactoryCache[Convert.ToString(row["SPAN_EXCH_CODE"])].CombCommodList[Convert.ToString(row["COMB_COMMOD_CODE"])].IntraMonthList.Add(
-                    new IntraCommodMonth { Tier = Convert.ToString(row["TIER"]), StartPeriod = Convert.ToString(row["START_PERIOD"]),
-                        EndPeriod = Convert.ToString(row["END_PERIOD"]) });
+                spanFactoryCache[Text(row, "SPAN_EXCH_CODE")].CombCommodList[Text(row, "COMB_COMMOD_CODE")].IntraMonthList.Add(new IntraCommodMonth
+                    { Tier = Text(row, "TIER"), StartPeriod = Text(row, "START_PERIOD"), EndPeriod = Text(row, "END_PERIOD") });
         }        
 
         public void FenmezoConstructInterCommodSprdCredit(DataTable a_intercom_sprd_crdit)
         {
-            foreach (IGrouping<String, DataRow> legs in a_intercom_sprd_crdit.Rows.Cast<DataRow>().GroupBy(r => r["SPAN_SOURCE_ID"] + "|" + r["PRIORITY"]))
+            foreach (IGrouping<String, DataRow> legs in a_intercom_sprd_crdit.Rows.Cast<DataRow>().GroupBy(r => Text(r, "SPAN_SOURCE_ID") + "|" + Text(r, "PRIORITY")))
             {
-                DataRow first = legs.First();
-                InterCommodSpreadCredit credit = new InterCommodSpreadCredit { SPAN_SOURCE_ID = Convert.ToString(first["SPAN_SOURCE_ID"]),
-                    Priority = Convert.ToDecimal(first["PRIORITY"]), CreditRate = Convert.ToDecimal(first["CREDIT_RATE"]) };
+                InterCommodSpreadCredit credit = new InterCommodSpreadCredit { Priority = Number(legs.First(), "PRIORITY"), CreditRate = Number(legs.First(), "CREDIT_RATE") };
                 foreach (DataRow leg in legs)
                 {
-                    credit.LegExchCode.Add(Convert.ToString(leg["LEG_EXCH_CODE"]));
-                    credit.LegCombCommod.Add(Convert.ToString(leg["LEG_COMB_COMMOD"]));
-                    credit.LegDeltaRatio.Add(Convert.ToDecimal(leg["LEG_DELTA_RATIO"]));
+                    credit.LegExchCode.Add(Text(leg, "LEG_EXCH_CODE"));
+                    credit.LegCombCommod.Add(Text(leg, "LEG_COMB_COMMOD"));
+                    credit.LegDeltaRatio.Add(Number(leg, "LEG_DELTA_RATIO"));
                 }
-                AddInterCommodCredit(credit.SPAN_SOURCE_ID, credit);
+                AddInterCommodCredit(Text(legs.First(), "SPAN_SOURCE_ID"), credit);
             }
         }
 
         public void PelvodexConstructRefPrice(DataTable a_ref_price)
         {
             foreach (DataRow row in a_ref_price.Rows)
-                if (storedSpan.ContainsKey(Convert.ToString(row["PRODUCT_ID"])))
+                if (storedSpan.ContainsKey(Text(row, "PRODUCT_ID")))
                 {
-                    SpanPositionData series = RowToSeries(storedSpan[Convert.ToString(row["PRODUCT_ID"])]);
-                    spanFactoryCache[series.SpanExchCode].SeriesList[series.SeriesKey].Price = Convert.ToDecimal(row["REF_PRICE"]);
+                    SpanPositionData series = RowToSeries(storedSpan[Text(row, "PRODUCT_ID")]);
+                    spanFactoryCache[series.SpanExchCode].SeriesList[series.SeriesKey].Price = Number(row, "REF_PRICE");
                 }
         }
 
         public void FenmezoConstructCCY(DataTable a_ccy)
         {
             foreach (DataRow row in a_ccy.Rows)
-            {
-                CCYRate rate = new CCYRate { FromCCY = Convert.ToString(row["FROM_CCY"]), ToCCY = Convert.ToString(row["TO_CCY"]), Rate = Convert.ToDecimal(row["RATE"]) };
-                AllCcyRateCache[rate.FromCCY + rate.ToCCY] = rate;
-            }
+                AllCcyRateCache[Text(row, "FROM_CCY") + Text(row, "TO_CCY")] = new CCYRate { FromCCY = Text(row, "FROM_CCY"), ToCCY = Text(row, "TO_CCY"), Rate = Number(row, "RATE") };
             SetBaseCCY(BaseCCY);
         }
 

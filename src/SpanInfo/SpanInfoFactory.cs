@@ -4,7 +4,6 @@ using lib.span.DataEntity;
 
 namespace lib.span.SpanInfo
 {
-    /// <summary>The SPAN parameters of one SPAN exchange.</summary>
     public class SpanInfoFactory
     {
         public String SpanExchCode;

@@ -1,6 +1,6 @@
-// Stand-in for the maker's data-access library, which cannot be had: keeps entity objects in
-// SQLite (Mono.Data.Sqlite), one table per entity class and one column per public field of a
-// simple type. The connection name names the database file <name>.db in the working directory.
+// Stand-in for the maker's data-access library, which cannot be had: keeps entity objects in SQLite
+// (Mono.Data.Sqlite), a table per entity class and a column per public field of a simple type, in the
+// file <connection name>.db of the working directory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,55 +18,41 @@ namespace lib.common.database
             connString = "Data Source=" + iConnectionName + ".db";
         }
 
-        /// <summary>Inserts the entities in one transaction, creating each table when first needed.</summary>
         public void Insert(IEnumerable<Object> iEntities)
         {
-            using (SqliteConnection conn = Open())
-            using (SqliteTransaction tran = conn.BeginTransaction())
+            using (SqliteConnection conn = new SqliteConnection(connString))
             {
+                conn.Open();
+                SqliteTransaction tran = conn.BeginTransaction();
                 foreach (Object entity in iEntities)
                 {
-                    FieldInfo[] fields = Columns(conn, entity.GetType());
-                    using (SqliteCommand cmd = new SqliteCommand("INSERT INTO " + entity.GetType().Name + " (" +
-                        String.Join(",", fields.Select(f => f.Name)) + ") VALUES (" +
-                        String.Join(",", fields.Select(f => "@" + f.Name)) + ")", conn, tran))
-                    {
-                        foreach (FieldInfo f in fields)
-                            cmd.Parameters.AddWithValue("@" + f.Name, f.GetValue(entity));
-                        cmd.ExecuteNonQuery();
-                    }
+                    FieldInfo[] fields = Table(conn, entity.GetType());
+                    SqliteCommand cmd = new SqliteCommand("INSERT INTO " + entity.GetType().Name + " VALUES (" + String.Join(",", fields.Select(f => "@" + f.Name)) + ")", conn);
+                    foreach (FieldInfo f in fields)
+                        cmd.Parameters.AddWithValue("@" + f.Name, f.GetValue(entity));
+                    cmd.ExecuteNonQuery();
                 }
                 tran.Commit();
             }
         }
 
-        /// <summary>Deletes the rows of one entity class's table, all or those of one SPAN_SOURCE_ID; returns the count.</summary>
+        /// <summary>Deletes the rows of an entity class, all or one SPAN_SOURCE_ID's, and returns the count.</summary>
         public Int32 Delete(Type iEntityType, String iSpanSourceId)
         {
-            using (SqliteConnection conn = Open())
+            using (SqliteConnection conn = new SqliteConnection(connString))
             {
-                Columns(conn, iEntityType);
-                using (SqliteCommand cmd = new SqliteCommand("DELETE FROM " + iEntityType.Name +
-                    (iSpanSourceId == null ? "" : " WHERE SPAN_SOURCE_ID = @id"), conn))
-                {
-                    cmd.Parameters.AddWithValue("@id", iSpanSourceId);
-                    return cmd.ExecuteNonQuery();
-                }
+                conn.Open();
+                Table(conn, iEntityType);
+                SqliteCommand cmd = new SqliteCommand("DELETE FROM " + iEntityType.Name + " WHERE @id IS NULL OR SPAN_SOURCE_ID = @id", conn);
+                cmd.Parameters.AddWithValue("@id", iSpanSourceId);
+                return cmd.ExecuteNonQuery();
             }
         }
 
-        private SqliteConnection Open()
+        private static FieldInfo[] Table(SqliteConnection iConn, Type iType)
         {
-            SqliteConnection conn = new SqliteConnection(connString);
-            conn.Open();
-            return conn;
-        }
-
-        private static FieldInfo[] Columns(SqliteConnection iConn, Type iType)
-        {
-            FieldInfo[] fields = iType.GetFields().Where(f => f.FieldType.IsPrimitive || f.FieldType == typeof(String) || f.FieldType == typeof(decimal)).ToArray();
-            using (SqliteCommand cmd = new SqliteCommand("CREATE TABLE IF NOT EXISTS " + iType.Name + " (" + String.Join(",", fields.Select(f => f.Name)) + ")", iConn))
-                cmd.ExecuteNonQuery();
+            FieldInfo[] fields = iType.GetFields().Where(f => f.FieldType == typeof(String) || f.FieldType == typeof(decimal)).ToArray();
+            new SqliteCommand("CREATE TABLE IF NOT EXISTS " + iType.Name + " (" + String.Join(",", fields.Select(f => f.Name)) + ")", iConn).ExecuteNonQuery();
             return fields;
         }
     }

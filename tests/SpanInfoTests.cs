@@ -1,0 +1,114 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using lib.span.DataEntity;
+using lib.span.SpanInfo;
+using log4net.Appender;
+using log4net.Config;
+using Mono.Data.Sqlite;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class SpanInfoTests
+{
+    public static SpanInfoController LoadSamples()
+    {
+        SpanInfoController ctrl = SpanInfoController.Instance;
+        ctrl.ClearAllSpanInfo();
+        ctrl.ConstructAllSpanInfo("data/ctrl.xml", "data/orgmast.xml", "data/exchinfo.xml");
+        return ctrl;
+    }
+
+    [Fact]
+    public void ReaderHandsOutFormatsSignsDecimalsAndShortGroups()
+    {
+        RSK_SPAN_CTRL c = new RSK_SPAN_CTRL();
+        String[] pa2 = File.ReadAllLines("data/sample.pa2"), sp6 = File.ReadAllLines("data/sample.sp6");
+        String cme, london;
+        SpanDataReader.GetRec0(c, pa2[0], out cme);
+        SpanDataReader.GetRec0(c, sp6[0], out london);
+        RSK_SPAN_REC82 rec82 = SpanDataReader.GetRec82(c, pa2[23], cme);
+        RSK_SPAN_REC60 rec60 = SpanDataReader.GetRec60(c, sp6[13], london);
+        RSK_SPAN_REC6 rec6 = SpanDataReader.GetRec6(c, pa2[17], cme);
+        Assert.Equal(new[] { "U2", "SP6", "NQ" }, new[] { cme, london }.Concat(SpanDataReader.GetRec2(c, pa2[8], cme).PROD_CODE));
+        Assert.Equal(new[] { 400, -600, 4500, 0.5m, 5000, 4000, 0.5m, -700, 0.5m, 1, -1 }, SpanDataReader.GetRec81(c, pa2[22], cme).RISK_ARRAY.Take(2)
+            .Concat(new[] { rec82.STRIKE, rec82.DELTA, rec82.PRICE, rec60.PRICE, rec60.DELTA, rec60.RISK_ARRAY[1], rec6.CreditRate }).Concat(rec6.LegDeltaRatio));
+    }
+
+    [Fact]
+    public void BothSampleFilesLoadScaledWithCurrencyPairs()
+    {
+        SpanInfoController ctrl = LoadSamples();
+        SpanInfoFactory cme = ctrl.GetSpanInfoFactory("CME"), lif = ctrl.GetSpanInfoFactory("LIF");
+        Assert.Equal(new decimal[] { 4000, 20000, 4000, 40, 2000, 10 }, new[] { cme.SeriesList["NQ|F|202703||0"].ScanRisk[2], cme.SeriesList["NQ|F|202703||0"].Price,
+            cme.PriceScanList["NQ"], lif.SeriesList["RO|C|202703|202703|9500"].Price, lif.PriceScanList["R"], ctrl.AllCcyRateCache["EURHKD"].Rate });
+    }
+
+    [Fact]
+    public void LookUpsFindCodesAndGiveNothingForUnknownOnes()
+    {
+        SpanInfoController ctrl = LoadSamples();
+        Assert.Equal(new[] { "CME", "ESO", "ES", null }, new[] { ctrl.GetSpanExchCode("XCME"), ctrl.GetSpanProductCode("XCME", "ESC"),
+            ctrl.GetSpanCombCommodCode("CME", "ESO"), ctrl.GetSpanCombCommodCode("CME", "ZZ") });
+        Assert.Empty(ctrl.GetSpanDataCommodity("ZZ", "ES"));
+        Assert.Equal(2, ctrl.GetSpanDataScanRisk("CME", "ES").Count);
+        Assert.True(ctrl.IsExistedInterCommodSprdCr("CME", "CME", "NQ"));
+        Assert.False(ctrl.IsExistedInterCommodSprdCr("LIF", "CME", "NQ"));
+    }
+
+    [Fact]
+    public void SupportHelpers()
+    {
+        SpanInfoController ctrl = SpanInfoController.Instance;
+        MemoryStream output = new MemoryStream();
+        ctrl.StreamCopy(new MemoryStream(new byte[] { 3 }), output);
+        Assert.Equal(new[] { 0m, 3m, 3m }, new[] { ctrl.GetMaxDecimalValue(new decimal[0]), ctrl.GetMaxDecimalValue(new decimal[] { -5, 3 }), output.ToArray()[0] });
+    }
+
+    [Fact]
+    public void ReloadingWritesEachRecordOnceAndAnUnknownSourceChangesNothing()
+    {
+        SpanInfoController ctrl = LoadSamples();
+        ctrl.ReloadAllSpanFiles("tester");
+        ctrl.ReloadAllSpanFiles("tester");
+        ctrl.ReloadSpanFile("tester", "CME");
+        MemoryAppender log = new MemoryAppender();
+        BasicConfigurator.Configure(log);
+        ctrl.ReloadSpanFile("tester", "ZZ");
+        using (SqliteConnection conn = new SqliteConnection("Data Source=SDRiskDataEntity.db"))
+        {
+            conn.Open();
+            Assert.Equal(6L, new SqliteCommand("SELECT (SELECT COUNT(*) FROM RSK_SPAN_REC81) + (SELECT COUNT(*) FROM RSK_SPAN_REC60)", conn).ExecuteScalar());
+        }
+        Assert.Contains(log.GetEvents(), e => e.RenderedMessage == "Unknown SPAN source ZZ");
+    }
+
+    static DataTable Table(String iColumns, params String[] iRows)
+    {
+        DataTable table = new DataTable();
+        foreach (String column in iColumns.Split(','))
+            table.Columns.Add(column);
+        foreach (String row in iRows)
+            table.Rows.Add(row.Split(';'));
+        return table;
+    }
+
+    [Fact]
+    public void DataTablesBuildTheCachesWithMultipliedValues()
+    {
+        SpanInfoController ctrl = SpanInfoController.Instance;
+        ctrl.ClearAllSpanInfo();
+        ctrl.FenmezoConstructSpanInfoData(Table("SPAN_SOURCE_ID,SPAN_EXCH_CODE,COMB_COMMOD_CODE,PRODUCT_ID,SPAN_PROD_CODE,CONTRACT_TYPE,CONTRACT_PERIOD,OPTION_PERIOD,"
+            + "STRIKE,DELTA,PRICE,VALUE_FACTOR,PRICE_SCAN,SOM_RATE,SCAN_RISK", "HK;HKF;HSI;P1;HSI;F;202703;;0;1;20000;50;100;0;" + String.Join(",", Enumerable.Repeat("-10", 16))),
+            Table("SPAN_EXCH_CODE,COMB_COMMOD_CODE,PRIORITY,TIER_A,TIER_B,CHARGE_RATE"), Table("SPAN_EXCH_CODE,COMB_COMMOD_CODE,TIER,START_PERIOD,END_PERIOD"), 2);
+        ctrl.PelvodexConstructRefPrice(Table("PRODUCT_ID,REF_PRICE", "P1;21000"));
+        ctrl.FenmezoConstructCCY(Table("FROM_CCY,TO_CCY,RATE", "HKD;CNY;0.5"));
+        SpanInfoFactory factory = ctrl.GetSpanInfoFactory("HKF");
+        SpanPositionData series = factory.SeriesList["HSI|F|202703||0"];
+        Assert.Equal(new[] { -20m, 21000m, 200m, 2m }, new[] { series.ScanRisk[15], series.Price, factory.PriceScanList["HSI"], ctrl.AllCcyRateCache["CNYHKD"].Rate });
+        Assert.True(ctrl.IsContainSPANItem("P1"));
+        Assert.False(ctrl.IsContainSPANItem("P2"));
+    }
+}
