@@ -21,28 +21,15 @@ public class SPANRiskCalculatorTests
     }
 
     [Fact]
-    public void ScanRiskAndTierSpreadLeaveUnknownSeriesOut()
+    public void SpanRulesOfAPortfolioAcrossTwoCombinedCommodities()
     {
-        CombinedCommodityContainer c = Margin("CME", "ES", "ES|F|202703||0|1", "ES|F|202706||0|-1", "ES|F|209912||0|1");
-        Assert.Equal(new[] { 250m, 200m, 100m, 2, 2500m }, new[] { c.ScanRisk, c.IntraCommodSprdChrg, c.DeliveryChrg, c.SpanPositionList.Count,
-            Margin("CME", "ES", "ES|F|202703||0|-1").ScanRisk });
-    }
-
-    [Fact]
-    public void ShortOptionsGetDeliveryChargeMinimumAndValue()
-    {
-        CombinedCommodityContainer c = Margin("CME", "ES", "ESO|C|202703|202703|4500|-1"), london = Margin("LIF", "R", "RO|C|202703|202703|9500|-1");
-        Assert.Equal(new[] { 1800m, 50m, 250m, -2500m, 700m, 25m, 100m, -1000m }, new[] { c.ScanRisk, c.DeliveryChrg, c.ShortOptionMin, c.NetOptionValue,
-            london.ScanRisk, london.DeliveryChrg, london.ShortOptionMin, london.NetOptionValue });
-    }
-
-    [Fact]
-    public void InterCommodityCreditAndRequirement()
-    {
-        CombinedCommodityContainer es = Margin("CME", "ES", "ES|F|202703||0|1"), nq = Margin("CME", "NQ", "NQ|F|202703||0|-1");
+        CombinedCommodityContainer es = Margin("CME", "ES", "ES|F|202703||0|1", "ES|F|202706||0|-1", "ESO|C|202703|202703|4500|-1", "ES|F|209912||0|1"),
+                                   nq = Margin("CME", "NQ", "NQ|F|202703||0|1"), london = Margin("LIF", "R", "RO|C|202703|202703|9500|-1");
         SPANRiskCalculator calculator = new SPANRiskCalculator();
         calculator.CalculateInterCommodSpreadCredit(Account, new List<CombinedCommodityContainer> { es, nq });
         calculator.CalSpanRequirement(Account, es, SpanInfoController.ScanRiskArrayNum, 1.5);
-        Assert.Equal(new[] { 3000m, 1500m, 2000m, 2400m }, new[] { es.ScanRisk, es.InterCommodSprdCredit, nq.InterCommodSprdCredit, es.SpanRequirement });
+        Assert.Equal(new[] { 3, 1950m, 100m, 50m, 250m, -2500m, 750m, 1000m, 4525m, 700m, 25m, 100m, -1000m }, new[] { es.SpanPositionList.Count, es.ScanRisk,
+            es.IntraCommodSprdChrg, es.DeliveryChrg, es.ShortOptionMin, es.NetOptionValue, es.InterCommodSprdCredit, nq.InterCommodSprdCredit, es.SpanRequirement,
+            london.ScanRisk, london.DeliveryChrg, london.ShortOptionMin, london.NetOptionValue });
     }
 }

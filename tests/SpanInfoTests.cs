@@ -38,18 +38,12 @@ public class SpanInfoTests
     }
 
     [Fact]
-    public void BothSampleFilesLoadScaledWithCurrencyPairs()
+    public void BothSampleFilesLoadScaledWithCurrencyPairsAndLookUps()
     {
         SpanInfoController ctrl = LoadSamples();
         SpanInfoFactory cme = ctrl.GetSpanInfoFactory("CME"), lif = ctrl.GetSpanInfoFactory("LIF");
         Assert.Equal(new decimal[] { 4000, 20000, 4000, 40, 2000, 10 }, new[] { cme.SeriesList["NQ|F|202703||0"].ScanRisk[2], cme.SeriesList["NQ|F|202703||0"].Price,
             cme.PriceScanList["NQ"], lif.SeriesList["RO|C|202703|202703|9500"].Price, lif.PriceScanList["R"], ctrl.AllCcyRateCache["EURHKD"].Rate });
-    }
-
-    [Fact]
-    public void LookUpsFindCodesAndGiveNothingForUnknownOnes()
-    {
-        SpanInfoController ctrl = LoadSamples();
         Assert.Equal(new[] { "CME", "ESO", "ES", null }, new[] { ctrl.GetSpanExchCode("XCME"), ctrl.GetSpanProductCode("XCME", "ESC"),
             ctrl.GetSpanCombCommodCode("CME", "ESO"), ctrl.GetSpanCombCommodCode("CME", "ZZ") });
         Assert.Empty(ctrl.GetSpanDataCommodity("ZZ", "ES"));
@@ -102,7 +96,7 @@ public class SpanInfoTests
         ctrl.ClearAllSpanInfo();
         ctrl.FenmezoConstructSpanInfoData(Table("SPAN_SOURCE_ID,SPAN_EXCH_CODE,COMB_COMMOD_CODE,PRODUCT_ID,SPAN_PROD_CODE,CONTRACT_TYPE,CONTRACT_PERIOD,OPTION_PERIOD,"
             + "STRIKE,DELTA,PRICE,VALUE_FACTOR,PRICE_SCAN,SOM_RATE,SCAN_RISK", "HK;HKF;HSI;P1;HSI;F;202703;;0;1;20000;50;100;0;" + String.Join(",", Enumerable.Repeat("-10", 16))),
-            Table("SPAN_EXCH_CODE,COMB_COMMOD_CODE,PRIORITY,TIER_A,TIER_B,CHARGE_RATE"), Table("SPAN_EXCH_CODE,COMB_COMMOD_CODE,TIER,START_PERIOD,END_PERIOD"), 2);
+            new DataTable(), new DataTable(), 2);
         ctrl.PelvodexConstructRefPrice(Table("PRODUCT_ID,REF_PRICE", "P1;21000"));
         ctrl.FenmezoConstructCCY(Table("FROM_CCY,TO_CCY,RATE", "HKD;CNY;0.5"));
         SpanInfoFactory factory = ctrl.GetSpanInfoFactory("HKF");

@@ -43,6 +43,13 @@ namespace lib.span.DataEntity
         public decimal Priority, CreditRate;
         public List<String> LegExchCode = new List<String>(), LegCombCommod = new List<String>();
         public List<decimal> LegDeltaRatio = new List<decimal>();
+
+        public void AddLeg(String iExchCode, String iCombCommod, decimal iDeltaRatio)
+        {
+            LegExchCode.Add(iExchCode);
+            LegCombCommod.Add(iCombCommod);
+            LegDeltaRatio.Add(iDeltaRatio);
+        }
     }
 
     public class CCYRate : RSK_SPAN_REC { public String FromCCY, ToCCY; public decimal Rate; }

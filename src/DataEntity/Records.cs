@@ -9,12 +9,12 @@ namespace lib.span.DataEntity
 
     public class RSK_SPAN_REC { public String SPAN_SOURCE_ID, REC_TEXT; }
 
-    public class RSK_SPAN_REC0 : RSK_SPAN_REC { public String EXCH_COMPLEX, BUSINESS_DATE, FILE_FORMAT; }
+    public class RSK_SPAN_REC0 : RSK_SPAN_REC { public String BUSINESS_DATE, FILE_FORMAT; }
     public class RSK_SPAN_REC1 : RSK_SPAN_REC { public String EXCH_ACRONYM; }
     public class RSK_SPAN_REC2 : RSK_SPAN_REC
     {
         public String COMB_COMMOD_CODE;
-        public List<String> PROD_CODE = new List<String>(), PROD_TYPE = new List<String>();
+        public List<String> PROD_CODE = new List<String>();
         public List<decimal> RISK_DEC_LOC = new List<decimal>();
     }
     public class RSK_SPAN_REC3 : RSK_SPAN_REC { public String COMB_COMMOD_CODE; public List<IntraCommodMonth> MONTH_TIERS = new List<IntraCommodMonth>(); }
@@ -23,7 +23,7 @@ namespace lib.span.DataEntity
     public class RSK_SPAN_REC6 : InterCommodSpreadCredit { }
     public class RSK_SPAN_REC81 : RSK_SPAN_REC
     {
-        public String EXCH_CODE, PROD_CODE, PROD_TYPE, PUT_CALL, FUT_PERIOD, OPT_PERIOD;
+        public String PROD_CODE, PUT_CALL, FUT_PERIOD, OPT_PERIOD;
         public decimal STRIKE;
         public List<decimal> RISK_ARRAY = new List<decimal>();
     }
@@ -60,7 +60,7 @@ namespace lib.span.DataEntity
     public class SP6_CombinedContractDlt_30 : RSK_SPAN_REC { public String COMB_COMMOD_CODE; public decimal SOM_RATE; }
     public class SP6_ContractDtls_Rec40 : RSK_SPAN_REC
     {
-        public String CONTRACT_CODE, CONTRACT_TYPE;
+        public String CONTRACT_CODE;
         public decimal TICK_DENOMINATOR, MIN_FLUCTUATION, TICK_VALUE, SCAN_RANGE;
     }
     public class SP6_ContractExpiryDtls_Rec50 : RSK_SPAN_REC { public String EXPIRY_PERIOD; }

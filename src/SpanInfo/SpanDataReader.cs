@@ -20,8 +20,7 @@ namespace lib.span.SpanInfo
         {
             bool london = Text(iText, 1, 2) == "10";
             oFileFormat = london ? "SP6" : Text(iText, 36, 2);
-            return Fill(new RSK_SPAN_REC0 { EXCH_COMPLEX = london ? null : Text(iText, 3, 6),
-                BUSINESS_DATE = Text(iText, london ? 6 : 9, 8), FILE_FORMAT = oFileFormat }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_REC0 { BUSINESS_DATE = Text(iText, london ? 6 : 9, 8), FILE_FORMAT = oFileFormat }, iSpanCtrl, iText);
         }
 
         /// <summary>
@@ -39,7 +38,6 @@ namespace lib.span.SpanInfo
             for (int c = 23; c < 119 && Text(iText, c, 10) != ""; c += 16)
             {
                 rec.PROD_CODE.Add(Text(iText, c, 10));
-                rec.PROD_TYPE.Add(Text(iText, c + 10, 3));
                 rec.RISK_DEC_LOC.Add(Num(iText, c + 13, 2));
             }
             return rec;
@@ -68,11 +66,7 @@ namespace lib.span.SpanInfo
         {
             RSK_SPAN_REC6 rec = Fill(new RSK_SPAN_REC6 { Priority = Num(iText, 6, 4), CreditRate = Num(iText, 10, 7, 6) }, iSpanCtrl, iText);
             for (int c = 17; c < 89 && Text(iText, c + 4, 6) != ""; c += 18)
-            {
-                rec.LegExchCode.Add(Text(iText, c, 3));
-                rec.LegCombCommod.Add(Text(iText, c + 4, 6));
-                rec.LegDeltaRatio.Add(Num(iText, c + 10, 7, 4) * (Text(iText, c + 17, 1) == "B" ? -1 : 1));
-            }
+                rec.AddLeg(Text(iText, c, 3), Text(iText, c + 4, 6), Num(iText, c + 10, 7, 4) * (Text(iText, c + 17, 1) == "B" ? -1 : 1));
             return rec;
         }
 
@@ -129,11 +123,7 @@ namespace lib.span.SpanInfo
         {
             RSK_SPAN_REC14 rec = Fill(new RSK_SPAN_REC14 { Priority = Num(iText, 6, 3), CreditRate = Num(iText, 11, 6, 5) }, iSpanCtrl, iText);
             for (int c = 26; c < 70 && Text(iText, c + 3, 3) != ""; c += 11)
-            {
-                rec.LegExchCode.Add(Text(iText, c, 3));
-                rec.LegCombCommod.Add(Text(iText, c + 3, 3));
-                rec.LegDeltaRatio.Add(Num(iText, c + 9, 2) * (Text(iText, c + 8, 1) == "B" ? -1 : 1));
-            }
+                rec.AddLeg(Text(iText, c, 3), Text(iText, c + 3, 3), Num(iText, c + 9, 2) * (Text(iText, c + 8, 1) == "B" ? -1 : 1));
             return rec;
         }
 
@@ -193,8 +183,7 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC40 GetRec40(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_REC40 { CONTRACT_CODE = Text(iText, 3, 3), CONTRACT_TYPE = Text(iText, 6, 1),
-                TICK_DENOMINATOR = Num(iText, 30, 6), MIN_FLUCTUATION = Num(iText, 36, 6),
+            return Fill(new RSK_SPAN_REC40 { CONTRACT_CODE = Text(iText, 3, 3), TICK_DENOMINATOR = Num(iText, 30, 6), MIN_FLUCTUATION = Num(iText, 36, 6),
                 TICK_VALUE = Num(iText, 42, 14, 7), SCAN_RANGE = Num(iText, 76, 7) }, iSpanCtrl, iText);
         }
 
@@ -215,9 +204,8 @@ namespace lib.span.SpanInfo
         private static T GetRiskArray<T>(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat, int iCount) where T : RSK_SPAN_REC81, new()
         {
             bool paris = iFileFormat == "UP";
-            T rec = Fill(new T { EXCH_CODE = Text(iText, 3, 3), PROD_CODE = Text(iText, 6, paris ? 12 : 10), PROD_TYPE = Text(iText, 26, 3),
-                PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6), OPT_PERIOD = Text(iText, 39, 6),
-                STRIKE = paris ? Num(iText, 54, 14) : Num(iText, 48, 7) }, iSpanCtrl, iText);
+            T rec = Fill(new T { PROD_CODE = Text(iText, 6, paris ? 12 : 10), PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6),
+                OPT_PERIOD = Text(iText, 39, 6), STRIKE = paris ? Num(iText, 54, 14) : Num(iText, 48, 7) }, iSpanCtrl, iText);
             for (int i = 0, w = paris ? 9 : 6, c = paris ? 70 : 55; i < iCount && Text(iText, c, w) != ""; i++, c += w)
                 rec.RISK_ARRAY.Add(Num(iText, c, w));
             return rec;

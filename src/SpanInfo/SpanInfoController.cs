@@ -311,16 +311,16 @@ namespace lib.span.SpanInfo
                         break;
                     case RSK_SPAN_REC31 r:
                         comb.IntraMonthList.AddRange(r.MONTH_TIERS);
-                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        key = comb.CombCommodCode;
                         break;
                     case RSK_SPAN_REC32 r:
                         comb.IntraSpreadChrgList.Add(r);
-                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        key = comb.CombCommodCode;
                         break;
                     case RSK_SPAN_REC33 r:
                         comb.DeliveryPeriod = r.DELIVERY_PERIOD;
                         comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
-                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        key = comb.CombCommodCode;
                         break;
                     case RSK_SPAN_REC40 r:
                         m_ContractDtlsObj = r;
@@ -553,11 +553,7 @@ namespace lib.span.SpanInfo
             {
                 InterCommodSpreadCredit credit = new InterCommodSpreadCredit { Priority = Number(legs.First(), "PRIORITY"), CreditRate = Number(legs.First(), "CREDIT_RATE") };
                 foreach (DataRow leg in legs)
-                {
-                    credit.LegExchCode.Add(Text(leg, "LEG_EXCH_CODE"));
-                    credit.LegCombCommod.Add(Text(leg, "LEG_COMB_COMMOD"));
-                    credit.LegDeltaRatio.Add(Number(leg, "LEG_DELTA_RATIO"));
-                }
+                    credit.AddLeg(Text(leg, "LEG_EXCH_CODE"), Text(leg, "LEG_COMB_COMMOD"), Number(leg, "LEG_DELTA_RATIO"));
                 AddInterCommodCredit(Text(legs.First(), "SPAN_SOURCE_ID"), credit);
             }
         }
