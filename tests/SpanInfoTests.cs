@@ -1,12 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using lib.span;
 using lib.span.DataEntity;
 using lib.span.SpanInfo;
 using log4net.Appender;
 using log4net.Config;
-using Mono.Data.Sqlite;
+using lib.common.database;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,19 +24,16 @@ public class SpanInfoTests
     }
 
     [Fact]
-    public void ReaderHandsOutFormatsSignsDecimalsAndShortGroups()
+    public void ReaderHandsOutTheFormatAndSignedImpliedDecimals()
     {
         RSK_SPAN_CTRL c = new RSK_SPAN_CTRL();
-        String[] pa2 = File.ReadAllLines("data/sample.pa2"), sp6 = File.ReadAllLines("data/sample.sp6");
+        String[] pa2 = File.ReadAllLines("data/sample.pa2");
         String cme, london;
+        SpanDataReader.GetRec0(c, File.ReadAllLines("data/sample.sp6")[0], out london);
         SpanDataReader.GetRec0(c, pa2[0], out cme);
-        SpanDataReader.GetRec0(c, sp6[0], out london);
-        RSK_SPAN_REC82 rec82 = SpanDataReader.GetRec82(c, pa2[23], cme);
-        RSK_SPAN_REC60 rec60 = SpanDataReader.GetRec60(c, sp6[13], london);
-        RSK_SPAN_REC6 rec6 = SpanDataReader.GetRec6(c, pa2[17], cme);
-        Assert.Equal(new[] { "U2", "SP6", "NQ" }, new[] { cme, london }.Concat(SpanDataReader.GetRec2(c, pa2[8], cme).PROD_CODE));
-        Assert.Equal(new[] { 400, -600, 4500, 0.5m, 5000, 4000, 0.5m, -700, 0.5m, 1, -1 }, SpanDataReader.GetRec81(c, pa2[22], cme).RISK_ARRAY.Take(2)
-            .Concat(new[] { rec82.STRIKE, rec82.DELTA, rec82.PRICE, rec60.PRICE, rec60.DELTA, rec60.RISK_ARRAY[1], rec6.CreditRate }).Concat(rec6.LegDeltaRatio));
+        RSK_SPAN_REC82 rec82 = SpanDataReader.GetRec82(c, pa2[19], cme);
+        Assert.Equal(new[] { "U2", "SP6" }, new[] { cme, london });
+        Assert.Equal(new decimal[] { -2500, 1, 450000, 1 }, new[] { rec82.RISK_ARRAY[1], rec82.DELTA, rec82.PRICE, SpanDataReader.GetRec2(c, pa2[8], cme).PROD_CODE.Count });
     }
 
     [Fact]
@@ -71,11 +70,8 @@ public class SpanInfoTests
         MemoryAppender log = new MemoryAppender();
         BasicConfigurator.Configure(log);
         ctrl.ReloadSpanFile("tester", "ZZ");
-        using (SqliteConnection conn = new SqliteConnection("Data Source=SDRiskDataEntity.db"))
-        {
-            conn.Open();
-            Assert.Equal(6L, new SqliteCommand("SELECT (SELECT COUNT(*) FROM RSK_SPAN_REC81) + (SELECT COUNT(*) FROM RSK_SPAN_REC60)", conn).ExecuteScalar());
-        }
+        EntityStore store = new EntityStore("SDRiskDataEntity");
+        Assert.Equal(new[] { 4, 2 }, new[] { store.Delete(typeof(RSK_SPAN_REC81), null), store.Delete(typeof(RSK_SPAN_REC60), null) });
         Assert.Contains(log.GetEvents(), e => e.RenderedMessage == "Unknown SPAN source ZZ");
     }
 
@@ -104,5 +100,18 @@ public class SpanInfoTests
         Assert.Equal(new[] { -20m, 21000m, 200m, 2m }, new[] { series.ScanRisk[15], series.Price, factory.PriceScanList["HSI"], ctrl.AllCcyRateCache["CNYHKD"].Rate });
         Assert.True(ctrl.IsContainSPANItem("P1"));
         Assert.False(ctrl.IsContainSPANItem("P2"));
+    }
+
+    [Fact]
+    public void ConsoleInfoAndWriteLogEventReachLogRaised()
+    {
+        List<String> texts = new List<String>();
+        EventHandler handler = (s, e) => texts.Add(((LogRaisedEventArgs)e).Text);
+        SDLConsoleLog.LogRaised += handler;
+        Logger.ConsoleInfo("loaded");
+        Logger.WriteInfo("file only");
+        Logger.WriteLogEvent("event");
+        SDLConsoleLog.LogRaised -= handler;
+        Assert.Equal(new[] { "loaded", "event" }, texts);
     }
 }

@@ -29,8 +29,7 @@ namespace lib.span.DataEntity
     {
         public CombinedCommodityData CombCommodity;
         public List<SpanPositionData> SpanPositionList = new List<SpanPositionData>();
-        public decimal ScanRisk, IntraCommodSprdChrg, DeliveryChrg, ShortOptionMin, NetOptionValue,
-                       InterCommodSprdCredit, SpanRequirement, RemainDelta, WeightedPriceRisk;
+        public decimal ScanRisk, IntraCommodSprdChrg, DeliveryChrg, ShortOptionMin, NetOptionValue, InterCommodSprdCredit, SpanRequirement, RemainDelta, WeightedPriceRisk;
     }
 
     public class IntraCommodMonth { public String Tier, StartPeriod, EndPeriod; }

@@ -61,8 +61,8 @@ namespace lib.span.RiskControl {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CalSpanRequirement(AccountData iAccount, CombinedCommodityContainer iCombCommod, int iWorstCase, double dClientMarginMultiplier) {
-            iCombCommod.SpanRequirement = Math.Max(iCombCommod.ScanRisk + iCombCommod.IntraCommodSprdChrg + iCombCommod.DeliveryChrg - iCombCommod.InterCommodSprdCredit,
-                                                   iCombCommod.ShortOptionMin) * (decimal)dClientMarginMultiplier - iCombCommod.NetOptionValue;
+            iCombCommod.SpanRequirement = Math.Max(iCombCommod.ScanRisk + iCombCommod.IntraCommodSprdChrg + iCombCommod.DeliveryChrg - iCombCommod.InterCommodSprdCredit, iCombCommod.ShortOptionMin)
+                                          * (decimal)dClientMarginMultiplier - iCombCommod.NetOptionValue;
         }
 
         /// <summary>

@@ -53,8 +53,7 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC4 GetRec4(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_REC4 { COMB_COMMOD_CODE = Text(iText, 3, 6), DELIVERY_PERIOD = Text(iText, 15, 6),
-                DELIVERY_CHRG_RATE = Num(iText, 28, 7), SOM_RATE = Num(iText, 63, 7) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_REC4 { COMB_COMMOD_CODE = Text(iText, 3, 6), DELIVERY_PERIOD = Text(iText, 15, 6), DELIVERY_CHRG_RATE = Num(iText, 28, 7), SOM_RATE = Num(iText, 63, 7) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC5 GetRec5(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
@@ -183,8 +182,7 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC40 GetRec40(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return Fill(new RSK_SPAN_REC40 { CONTRACT_CODE = Text(iText, 3, 3), TICK_DENOMINATOR = Num(iText, 30, 6), MIN_FLUCTUATION = Num(iText, 36, 6),
-                TICK_VALUE = Num(iText, 42, 14, 7), SCAN_RANGE = Num(iText, 76, 7) }, iSpanCtrl, iText);
+            return Fill(new RSK_SPAN_REC40 { CONTRACT_CODE = Text(iText, 3, 3), TICK_DENOMINATOR = Num(iText, 30, 6), MIN_FLUCTUATION = Num(iText, 36, 6), TICK_VALUE = Num(iText, 42, 14, 7), SCAN_RANGE = Num(iText, 76, 7) }, iSpanCtrl, iText);
         }
 
         public static RSK_SPAN_REC50 GetRec50(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
@@ -194,8 +192,7 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC60 GetRec60(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            RSK_SPAN_REC60 rec = Fill(new RSK_SPAN_REC60 { STRIKE = Num(iText, 3, 8), PUT_CALL = Text(iText, 11, 2),
-                PRICE = Num(iText, 18, 8), DELTA = Num(iText, 26, 9, 4) }, iSpanCtrl, iText);
+            RSK_SPAN_REC60 rec = Fill(new RSK_SPAN_REC60 { STRIKE = Num(iText, 3, 8), PUT_CALL = Text(iText, 11, 2), PRICE = Num(iText, 18, 8), DELTA = Num(iText, 26, 9, 4) }, iSpanCtrl, iText);
             for (int c = 35; c < 147 && Text(iText, c, 7) != ""; c += 7)
                 rec.RISK_ARRAY.Add(Num(iText, c, 7));
             return rec;
@@ -204,8 +201,7 @@ namespace lib.span.SpanInfo
         private static T GetRiskArray<T>(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat, int iCount) where T : RSK_SPAN_REC81, new()
         {
             bool paris = iFileFormat == "UP";
-            T rec = Fill(new T { PROD_CODE = Text(iText, 6, paris ? 12 : 10), PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6),
-                OPT_PERIOD = Text(iText, 39, 6), STRIKE = paris ? Num(iText, 54, 14) : Num(iText, 48, 7) }, iSpanCtrl, iText);
+            T rec = Fill(new T { PROD_CODE = Text(iText, 6, paris ? 12 : 10), PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6), OPT_PERIOD = Text(iText, 39, 6), STRIKE = paris ? Num(iText, 54, 14) : Num(iText, 48, 7) }, iSpanCtrl, iText);
             for (int i = 0, w = paris ? 9 : 6, c = paris ? 70 : 55; i < iCount && Text(iText, c, w) != ""; i++, c += w)
                 rec.RISK_ARRAY.Add(Num(iText, c, w));
             return rec;
@@ -223,7 +219,6 @@ namespace lib.span.SpanInfo
             return iText.PadRight(iCol + iLen - 1).Substring(iCol - 1, iLen).Trim();
         }
 
-        /// <summary>A number with iDecimals implied decimal digits and a leading or trailing sign; blank is zero.</summary>
         private static decimal Num(String iText, int iCol, int iLen, int iDecimals = 0)
         {
             String field = Text(iText, iCol, iLen);

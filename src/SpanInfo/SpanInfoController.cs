@@ -259,6 +259,17 @@ namespace lib.span.SpanInfo
                     case CCYRate r:
                         AllCcyRateCache[r.FromCCY + r.ToCCY] = r;
                         break;
+                    case RSK_SPAN_REC33 r:
+                        comb.DeliveryPeriod = r.DELIVERY_PERIOD;
+                        comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
+                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        break;
+                    case RSK_SPAN_REC60 r:
+                        String period = m_ContractExpiryDtlsObj.EXPIRY_PERIOD;
+                        series = new SpanPositionData { SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
+                            ContractPeriod = period, OptionPeriod = r.PUT_CALL == "" ? "" : period, Strike = r.STRIKE, ScanRisk = r.RISK_ARRAY.ToArray(),
+                            Delta = r.DELTA, DeltaScale = 1, Price = r.PRICE / m_ContractDtlsObj.TICK_DENOMINATOR };
+                        break;
                     case RSK_SPAN_REC1 r:
                         factory = spanFactoryCache[r.EXCH_ACRONYM] = new SpanInfoFactory(r.EXCH_ACRONYM);
                         break;
@@ -279,7 +290,7 @@ namespace lib.span.SpanInfo
                         }
                         break;
                     case RSK_SPAN_REC3 r:
-                        factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
+                        factory.CombCommodList[key = r.COMB_COMMOD_CODE ?? m_CombinedContractDtlsObj.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
                         break;
                     case RSK_SPAN_REC4 r:
                         comb = factory.CombCommodList[key = r.COMB_COMMOD_CODE];
@@ -288,7 +299,7 @@ namespace lib.span.SpanInfo
                         comb.ShortOptionMinRate = r.SOM_RATE;
                         break;
                     case RSK_SPAN_RECC r:
-                        factory.CombCommodList[key = r.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
+                        factory.CombCommodList[key = r.COMB_COMMOD_CODE ?? m_CombinedContractDtlsObj.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
                         break;
                     case RSK_SPAN_RECB r:
                         factory.PriceScanList[key = r.PROD_CODE] = r.PRICE_SCAN * priceScale[key] * factory.ValueFactorList[key];
@@ -309,19 +320,6 @@ namespace lib.span.SpanInfo
                         comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
                         comb.ShortOptionMinRate = r.SOM_RATE;
                         break;
-                    case RSK_SPAN_REC31 r:
-                        comb.IntraMonthList.AddRange(r.MONTH_TIERS);
-                        key = comb.CombCommodCode;
-                        break;
-                    case RSK_SPAN_REC32 r:
-                        comb.IntraSpreadChrgList.Add(r);
-                        key = comb.CombCommodCode;
-                        break;
-                    case RSK_SPAN_REC33 r:
-                        comb.DeliveryPeriod = r.DELIVERY_PERIOD;
-                        comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
-                        key = comb.CombCommodCode;
-                        break;
                     case RSK_SPAN_REC40 r:
                         m_ContractDtlsObj = r;
                         factory.ProductList[key = r.CONTRACT_CODE] = comb;
@@ -332,22 +330,14 @@ namespace lib.span.SpanInfo
                         m_ContractExpiryDtlsObj = r;
                         key = m_ContractDtlsObj.CONTRACT_CODE;
                         break;
-                    case RSK_SPAN_REC60 r:
-                        String period = m_ContractExpiryDtlsObj.EXPIRY_PERIOD;
-                        series = new SpanPositionData { SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
-                            ContractPeriod = period, OptionPeriod = r.PUT_CALL == "" ? "" : period, Strike = r.STRIKE, ScanRisk = r.RISK_ARRAY.ToArray(),
-                            Delta = r.DELTA, DeltaScale = 1, Price = r.PRICE / m_ContractDtlsObj.TICK_DENOMINATOR };
-                        break;
                 }
                 if (series != null)
                 {
                     series.SpanExchCode = factory.SpanExchCode;
                     factory.SeriesList[series.SeriesKey] = series;
                 }
-                if (key != null && !factory.RecordList.ContainsKey(key))
-                    factory.RecordList[key] = new List<Object>();
                 if (key != null)
-                    factory.RecordList[key].Add(rec);
+                    (factory.RecordList.ContainsKey(key) ? factory.RecordList[key] : factory.RecordList[key] = new List<Object>()).Add(rec);
             }
             CtrlBuildRec6(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC6>().ToList());
             CtrlBuildRec14(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC14>().ToList());

@@ -7,10 +7,9 @@ namespace lib.span.SpanInfo
     public class SpanInfoFactory
     {
         public String SpanExchCode;
-        public SortedDictionary<String, CombinedCommodityData> CombCommodList = new SortedDictionary<String, CombinedCommodityData>();
-        public SortedDictionary<String, CombinedCommodityData> ProductList = new SortedDictionary<String, CombinedCommodityData>();
-        public Dictionary<String, decimal> PriceScanList = new Dictionary<String, decimal>();
-        public Dictionary<String, decimal> ValueFactorList = new Dictionary<String, decimal>();
+        public SortedDictionary<String, CombinedCommodityData> CombCommodList = new SortedDictionary<String, CombinedCommodityData>(),
+                                                               ProductList = new SortedDictionary<String, CombinedCommodityData>();
+        public Dictionary<String, decimal> PriceScanList = new Dictionary<String, decimal>(), ValueFactorList = new Dictionary<String, decimal>();
         public Dictionary<String, SpanPositionData> SeriesList = new Dictionary<String, SpanPositionData>();
         public Dictionary<String, List<Object>> RecordList = new Dictionary<String, List<Object>>();
 

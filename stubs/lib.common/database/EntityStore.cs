@@ -36,7 +36,6 @@ namespace lib.common.database
             }
         }
 
-        /// <summary>Deletes the rows of an entity class, all or one SPAN_SOURCE_ID's, and returns the count.</summary>
         public Int32 Delete(Type iEntityType, String iSpanSourceId)
         {
             using (SqliteConnection conn = new SqliteConnection(connString))
