@@ -13,7 +13,7 @@ namespace lib.span.DataEntity
 
         public String SeriesKey
         {
-            get { return SpanProductCode + "|" + ContractType + "|" + ContractPeriod + "|" + OptionPeriod + "|" + (Int64)Strike; }
+            get { return String.Join("|", SpanProductCode, ContractType, ContractPeriod, OptionPeriod, (Int64)Strike); }
         }
     }
 

@@ -16,12 +16,7 @@ namespace lib.span.DataEntity
     public class RSK_SPAN_REC4 : RSK_SPAN_REC { public String COMB_COMMOD_CODE, DELIVERY_PERIOD; public decimal DELIVERY_CHRG_RATE, SOM_RATE; }
     public class RSK_SPAN_REC5 : RSK_SPAN_REC { }
     public class RSK_SPAN_REC6 : InterCommodSpreadCredit { }
-    public class RSK_SPAN_REC81 : RSK_SPAN_REC
-    {
-        public String PROD_CODE, PUT_CALL, FUT_PERIOD, OPT_PERIOD;
-        public decimal STRIKE;
-        public List<decimal> RISK_ARRAY = new List<decimal>();
-    }
+    public class RSK_SPAN_REC81 : RSK_SPAN_REC { public String PROD_CODE, PUT_CALL, FUT_PERIOD, OPT_PERIOD; public decimal STRIKE; public List<decimal> RISK_ARRAY = new List<decimal>(); }
     public class RSK_SPAN_REC82 : RSK_SPAN_REC81 { public decimal DELTA, PRICE; }
     public class RSK_SPAN_RECB : RSK_SPAN_REC { public String PROD_CODE; public decimal PRICE_SCAN, DELTA_SCALE; }
     public class RSK_SPAN_RECC : IntraCommodSpreadChrg { public String COMB_COMMOD_CODE; }

@@ -191,8 +191,8 @@ namespace lib.span.RiskControl {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CalDeliveryChrg(AccountData iAccount, SpanInfoFactory iSpanInfoFactory,
                                                         CombinedCommodityContainer iCombCommod, int iWorstCase) {
-            CombinedCommodityData comb = iCombCommod.CombCommodity;
-            iCombCommod.DeliveryChrg = Math.Abs(iCombCommod.SpanPositionList.Where(p => p.ContractPeriod == comb.DeliveryPeriod).Sum(p => p.Qty * p.Delta * p.DeltaScale)) * comb.DeliveryChrgRate;
+            iCombCommod.DeliveryChrg = Math.Abs(iCombCommod.SpanPositionList.Where(p => p.ContractPeriod == iCombCommod.CombCommodity.DeliveryPeriod).Sum(p => p.Qty * p.Delta * p.DeltaScale))
+                                       * iCombCommod.CombCommodity.DeliveryChrgRate;
         }
 
         /// <summary>
@@ -234,9 +234,9 @@ namespace lib.span.RiskControl {
         private decimal GetSprdCrDelta(string iSpandSourceId, InterCommodSpreadCredit iSprdCr,
                                     List<CombinedCommodityContainer> iCombCommodList, decimal iDeltaSideFactor, 
                                     int iDeltaSelector, int iWorseCaseNo) {
-            return Enumerable.Range(0, iSprdCr.LegDeltaRatio.Count).Select(i => {
+            return iSprdCr.LegDeltaRatio.Select((ratio, i) => {
                 CombinedCommodityContainer leg = GetLegContainer(iSpandSourceId, iSprdCr, iCombCommodList, i);
-                return leg == null ? 0 : Math.Max(0, leg.RemainDelta * iDeltaSideFactor * Math.Sign(iSprdCr.LegDeltaRatio[i])) / Math.Abs(iSprdCr.LegDeltaRatio[i]);
+                return leg == null ? 0 : Math.Max(0, leg.RemainDelta * iDeltaSideFactor * Math.Sign(ratio)) / Math.Abs(ratio);
             }).DefaultIfEmpty(0).Min();
         }
 

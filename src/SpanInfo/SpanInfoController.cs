@@ -187,7 +187,7 @@ namespace lib.span.SpanInfo
             SpanInfoFactory factory = GetSpanInfoFactory(iExchange);
             if (factory == null)
                 return new List<Object>();
-            return factory.SeriesList.Values.Where(s => s.SpanProductCode == iKey).Cast<Object>().ToList();
+            return factory.SeriesList.Values.Where(s => s.SpanProductCode == iKey).ToList<Object>();
         }
 
         public  SpanInfoFactory GetSpanInfoFactory(String iSpanExchange)
@@ -206,19 +206,17 @@ namespace lib.span.SpanInfo
         public Boolean IsExistedInterCommodSprdCr(String iSpanSourceId, String iSpanExchange, String iCombinedCommodCode)
         {
             return InterCommodCreditCache.ContainsKey(iSpanSourceId) && InterCommodCreditCache[iSpanSourceId].Values.Any(c =>
-                Enumerable.Range(0, c.LegExchCode.Count).Any(i => c.LegExchCode[i] == iSpanExchange && c.LegCombCommod[i] == iCombinedCommodCode));
+                c.LegExchCode.Where((exch, i) => exch == iSpanExchange && c.LegCombCommod[i] == iCombinedCommodCode).Any());
         }
 
         public String GetSpanExchCode(String iExchangeCode)
         {
-            RSK_ORGMAST_CTRL org = orgMastList.Find(o => o.EXCH_CODE == iExchangeCode);
-            return org == null ? null : org.SPAN_EXCH_CODE;
+            return orgMastList.Where(o => o.EXCH_CODE == iExchangeCode).Select(o => o.SPAN_EXCH_CODE).FirstOrDefault();
         }
 
         public String GetSpanProductCode(String iExchange, String iProductCode)
         {
-            RSK_SPAN_EXCH_INFO info = exchInfoList.Find(e => e.EXCH_CODE == iExchange && e.PROD_CODE == iProductCode);
-            return info == null ? null : info.SPAN_PROD_CODE;
+            return exchInfoList.Where(e => e.EXCH_CODE == iExchange && e.PROD_CODE == iProductCode).Select(e => e.SPAN_PROD_CODE).FirstOrDefault();
         }
 
         public String GetSpanCombCommodCode(String iExchange, String iSpanProductCode)
@@ -248,7 +246,6 @@ namespace lib.span.SpanInfo
             SpanInfoFactory factory = null;
             CombinedCommodityData comb = null;
             RSK_SPAN_REC81 rec81 = null;
-            // per product: the scale of risk array values and of prices, and the delta scaling factor
             Dictionary<String, decimal> riskScale = new Dictionary<String, decimal>(), priceScale = new Dictionary<String, decimal>(), deltaScale = new Dictionary<String, decimal>();
             foreach (RSK_SPAN_REC rec in records)
             {
@@ -266,7 +263,7 @@ namespace lib.span.SpanInfo
                         break;
                     case RSK_SPAN_REC60 r:
                         String period = m_ContractExpiryDtlsObj.EXPIRY_PERIOD;
-                        series = new SpanPositionData { SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
+                        series = new SpanPositionData { SpanExchCode = factory.SpanExchCode, SpanProductCode = key = m_ContractDtlsObj.CONTRACT_CODE, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL,
                             ContractPeriod = period, OptionPeriod = r.PUT_CALL == "" ? "" : period, Strike = r.STRIKE, ScanRisk = r.RISK_ARRAY.ToArray(),
                             Delta = r.DELTA, DeltaScale = 1, Price = r.PRICE / m_ContractDtlsObj.TICK_DENOMINATOR };
                         break;
@@ -282,7 +279,7 @@ namespace lib.span.SpanInfo
                         factory.ValueFactorList[key] = r.VALUE_FACTOR;
                         break;
                     case RSK_SPAN_REC2 r:
-                        comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                        comb = NewCombCommodity(factory, r.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
                         for (int i = 0; i < r.PROD_CODE.Count; i++)
                         {
                             factory.ProductList[r.PROD_CODE[i]] = comb;
@@ -306,9 +303,8 @@ namespace lib.span.SpanInfo
                         deltaScale[key] = r.DELTA_SCALE;
                         break;
                     case RSK_SPAN_REC82 r:
-                        decimal scale = riskScale[key = r.PROD_CODE];
-                        series = new SpanPositionData { SpanProductCode = key, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL, ContractPeriod = r.FUT_PERIOD,
-                            OptionPeriod = r.OPT_PERIOD, Strike = r.STRIKE, ScanRisk = rec81.RISK_ARRAY.Concat(r.RISK_ARRAY).Select(v => v * scale).ToArray(),
+                        series = new SpanPositionData { SpanExchCode = factory.SpanExchCode, SpanProductCode = key = r.PROD_CODE, ContractType = r.PUT_CALL == "" ? "F" : r.PUT_CALL, ContractPeriod = r.FUT_PERIOD,
+                            OptionPeriod = r.OPT_PERIOD, Strike = r.STRIKE, ScanRisk = rec81.RISK_ARRAY.Concat(r.RISK_ARRAY).Select(v => v * riskScale[key]).ToArray(),
                             Delta = r.DELTA, DeltaScale = deltaScale[key], Price = r.PRICE * priceScale[key] };
                         break;
                     case RSK_SPAN_REC81 r:
@@ -317,7 +313,7 @@ namespace lib.span.SpanInfo
                         break;
                     case RSK_SPAN_REC30 r:
                         m_CombinedContractDtlsObj = r;
-                        comb = NewCombCommodity(factory, iSpanCtrl.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                        comb = NewCombCommodity(factory, r.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
                         comb.ShortOptionMinRate = r.SOM_RATE;
                         break;
                     case RSK_SPAN_REC40 r:
@@ -332,10 +328,7 @@ namespace lib.span.SpanInfo
                         break;
                 }
                 if (series != null)
-                {
-                    series.SpanExchCode = factory.SpanExchCode;
                     factory.SeriesList[series.SeriesKey] = series;
-                }
                 if (key != null)
                     (factory.RecordList.ContainsKey(key) ? factory.RecordList[key] : factory.RecordList[key] = new List<Object>()).Add(rec);
             }
@@ -361,10 +354,9 @@ namespace lib.span.SpanInfo
                 spanCtrlCache.Clear();
             else
                 spanCtrlCache.Remove(iCacheKey);
-            foreach (RSK_SPAN_CTRL ctrl in spanCtrlList)
-                if (iCacheKey == AllRecords || ctrl.SPAN_SOURCE_ID == iCacheKey)
-                    spanCtrlCache[ctrl.SPAN_SOURCE_ID] = ctrl;
-            return iCacheKey == AllRecords ? spanCtrlCache.Count : spanCtrlCache.ContainsKey(iCacheKey) ? 1 : 0;
+            List<RSK_SPAN_CTRL> entries = spanCtrlList.FindAll(c => iCacheKey == AllRecords || c.SPAN_SOURCE_ID == iCacheKey);
+            entries.ForEach(c => spanCtrlCache[c.SPAN_SOURCE_ID] = c);
+            return entries.Count;
         }
 
         private Boolean ReadSpanFileToDB(RSK_SPAN_CTRL iSpanCtrl)
@@ -472,7 +464,7 @@ namespace lib.span.SpanInfo
         private static Int32 DeleteRskRows(String iSpanSourceId)
         {
             EntityStore store = new EntityStore(DbConnection);
-            return typeof(RSK_SPAN_REC).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(RSK_SPAN_REC)) && t.Name.StartsWith("RSK_SPAN_REC")).Sum(t => store.Delete(t, iSpanSourceId));
+            return typeof(RSK_SPAN_REC).Assembly.GetTypes().Where(t => t.Name.StartsWith("RSK_SPAN_REC") && t != typeof(RSK_SPAN_REC)).Sum(t => store.Delete(t, iSpanSourceId));
         }
 
         #endregion       
@@ -484,7 +476,9 @@ namespace lib.span.SpanInfo
         /// </summary>
         public decimal GetMaxDecimalValue(decimal[] aValues)
         {
-            return aValues.Length == 0 ? new decimal() : aValues.Max();
+            if (aValues.Length == 0)
+                return new decimal();
+            return aValues.Max();
         }
 
         public void SetSpanCtrlList(List<RSK_SPAN_CTRL> aList)

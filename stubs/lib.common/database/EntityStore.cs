@@ -1,6 +1,5 @@
-// Stand-in for the maker's data-access library, which cannot be had: keeps entity objects in SQLite
-// (Mono.Data.Sqlite), a table per entity class and a column per public field of a simple type, in the
-// file <connection name>.db of the working directory.
+// Stand-in for the maker's data-access library, which cannot be had: keeps entities in SQLite, a table per
+// class and a column per public field of a simple type, in the file <connection name>.db.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using lib.span;
 using lib.span.DataEntity;
+using lib.span.RiskControl;
 using lib.span.SpanInfo;
 using log4net.Appender;
 using log4net.Config;
@@ -13,9 +14,9 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class SpanInfoTests
+public class LibSpanTests
 {
-    public static SpanInfoController LoadSamples()
+    static SpanInfoController LoadSamples()
     {
         SpanInfoController ctrl = SpanInfoController.Instance;
         ctrl.ClearAllSpanInfo();
@@ -31,7 +32,7 @@ public class SpanInfoTests
         String cme, london;
         SpanDataReader.GetRec0(c, File.ReadAllLines("data/sample.sp6")[0], out london);
         SpanDataReader.GetRec0(c, pa2[0], out cme);
-        RSK_SPAN_REC82 rec82 = SpanDataReader.GetRec82(c, pa2[19], cme);
+        RSK_SPAN_REC82 rec82 = SpanDataReader.GetRec82(c, pa2[18], cme);
         Assert.Equal(new[] { "U2", "SP6" }, new[] { cme, london });
         Assert.Equal(new decimal[] { -2500, 1, 450000, 1 }, new[] { rec82.RISK_ARRAY[1], rec82.DELTA, rec82.PRICE, SpanDataReader.GetRec2(c, pa2[8], cme).PROD_CODE.Count });
     }
@@ -113,5 +114,29 @@ public class SpanInfoTests
         Logger.WriteLogEvent("event");
         SDLConsoleLog.LogRaised -= handler;
         Assert.Equal(new[] { "loaded", "event" }, texts);
+    }
+
+    static readonly AccountData Account = new AccountData { AccountId = "A1" };
+
+    static CombinedCommodityContainer Margin(String iExch, String iComb, params String[] iPositions)
+    {
+        SpanInfoFactory factory = LoadSamples().GetSpanInfoFactory(iExch);
+        CombinedCommodityContainer container = new CombinedCommodityContainer { CombCommodity = factory.CombCommodList[iComb] };
+        foreach (String[] f in Array.ConvertAll(iPositions, p => p.Split('|')))
+            container.SpanPositionList.Add(new SpanPositionData { SpanProductCode = f[0], ContractType = f[1], ContractPeriod = f[2], OptionPeriod = f[3], Strike = decimal.Parse(f[4]), Qty = decimal.Parse(f[5]) });
+        return new SPANRiskCalculator().CalculateSPANMargin(Account, factory, container, SpanInfoController.ScanRiskArrayNum);
+    }
+
+    [Fact]
+    public void SpanRulesOfAPortfolioAcrossTwoCombinedCommodities()
+    {
+        CombinedCommodityContainer es = Margin("CME", "ES", "ES|F|202703||0|1", "ES|F|202706||0|-1", "ESO|C|202703|202703|4500|-1", "ES|F|209912||0|1"),
+                                   nq = Margin("CME", "NQ", "NQ|F|202703||0|1"), london = Margin("LIF", "R", "RO|C|202703|202703|9500|-1");
+        SPANRiskCalculator calculator = new SPANRiskCalculator();
+        calculator.CalculateInterCommodSpreadCredit(Account, new List<CombinedCommodityContainer> { es, nq });
+        calculator.CalSpanRequirement(Account, es, SpanInfoController.ScanRiskArrayNum, 1.5);
+        Assert.Equal(new[] { 3, 1950m, 100m, 50m, 250m, -2500m, 750m, 1000m, 4525m, 700m, 25m, 100m, -1000m }, new[] { es.SpanPositionList.Count, es.ScanRisk,
+            es.IntraCommodSprdChrg, es.DeliveryChrg, es.ShortOptionMin, es.NetOptionValue, es.InterCommodSprdCredit, nq.InterCommodSprdCredit, es.SpanRequirement,
+            london.ScanRisk, london.DeliveryChrg, london.ShortOptionMin, london.NetOptionValue });
     }
 }
