@@ -71,12 +71,12 @@ namespace lib.span.SpanInfo
 
         public static RSK_SPAN_REC81 GetRec81(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            return GetRiskArray<RSK_SPAN_REC81>(iSpanCtrl, iText, iFileFormat, 9);
+            return GetRiskArray<RSK_SPAN_REC81>(iSpanCtrl, iText, 9);
         }
 
         public static RSK_SPAN_REC82 GetRec82(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat)
         {
-            RSK_SPAN_REC82 rec = GetRiskArray<RSK_SPAN_REC82>(iSpanCtrl, iText, iFileFormat, 7);
+            RSK_SPAN_REC82 rec = GetRiskArray<RSK_SPAN_REC82>(iSpanCtrl, iText, 7);
             rec.DELTA = Num(iText, 97, 6, 4);
             rec.PRICE = Num(iText, 111, 8);
             return rec;
@@ -198,12 +198,11 @@ namespace lib.span.SpanInfo
             return rec;
         }
 
-        private static T GetRiskArray<T>(RSK_SPAN_CTRL iSpanCtrl, String iText, String iFileFormat, int iCount) where T : RSK_SPAN_REC81, new()
+        private static T GetRiskArray<T>(RSK_SPAN_CTRL iSpanCtrl, String iText, int iCount) where T : RSK_SPAN_REC81, new()
         {
-            bool paris = iFileFormat == "UP";
-            T rec = Fill(new T { PROD_CODE = Text(iText, 6, paris ? 12 : 10), PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6), OPT_PERIOD = Text(iText, 39, 6), STRIKE = paris ? Num(iText, 54, 14) : Num(iText, 48, 7) }, iSpanCtrl, iText);
-            for (int i = 0, w = paris ? 9 : 6, c = paris ? 70 : 55; i < iCount && Text(iText, c, w) != ""; i++, c += w)
-                rec.RISK_ARRAY.Add(Num(iText, c, w));
+            T rec = Fill(new T { PROD_CODE = Text(iText, 6, 10), PUT_CALL = Text(iText, 29, 1), FUT_PERIOD = Text(iText, 30, 6), OPT_PERIOD = Text(iText, 39, 6), STRIKE = Num(iText, 48, 7) }, iSpanCtrl, iText);
+            for (int i = 0, c = 55; i < iCount && Text(iText, c, 6) != ""; i++, c += 6)
+                rec.RISK_ARRAY.Add(Num(iText, c, 6));
             return rec;
         }
 
