@@ -47,7 +47,7 @@ public class LibSpanTests
         Assert.Equal(new[] { "CME", "ESO", "ES", null }, new[] { ctrl.GetSpanExchCode("XCME"), ctrl.GetSpanProductCode("XCME", "ESC"),
             ctrl.GetSpanCombCommodCode("CME", "ESO"), ctrl.GetSpanCombCommodCode("CME", "ZZ") });
         Assert.Empty(ctrl.GetSpanDataCommodity("ZZ", "ES"));
-        Assert.Equal(2, ctrl.GetSpanDataScanRisk("CME", "ES").Count);
+        Assert.Equal(new[] { 2, 4, 6 }, new[] { ctrl.GetSpanDataScanRisk("CME", "ES").Count, ctrl.GetSpanDataCombinedCommodity("CME", "ES").Count, ctrl.GetSpanDataCommodity("CME", "ES").Count });
         Assert.True(ctrl.IsExistedInterCommodSprdCr("CME", "CME", "NQ"));
         Assert.False(ctrl.IsExistedInterCommodSprdCr("LIF", "CME", "NQ"));
     }

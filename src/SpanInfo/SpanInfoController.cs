@@ -171,15 +171,17 @@ namespace lib.span.SpanInfo
 
         public List<Object> GetSpanDataCombinedCommodity(String iExchange, String iCombinedCommodity)
         {
-            SpanInfoFactory factory = GetSpanInfoFactory(iExchange);
-            if (factory == null || !factory.RecordList.ContainsKey(iCombinedCommodity))
-                return new List<Object>();
-            return factory.RecordList[iCombinedCommodity];
+            return GetSpanData(GetSpanInfoFactory(iExchange)?.CombRecordList, iCombinedCommodity);
         }
 
         public List<Object> GetSpanDataCommodity(String iExchange, String iCommodity)
         {
-            return GetSpanDataCombinedCommodity(iExchange, iCommodity);
+            return GetSpanData(GetSpanInfoFactory(iExchange)?.RecordList, iCommodity);
+        }
+
+        private List<Object> GetSpanData(Dictionary<String, List<Object>> iRecordList, String iKey)
+        {
+            return iRecordList != null && iRecordList.ContainsKey(iKey) ? iRecordList[iKey] : new List<Object>();
         }
 
         public List<Object> GetSpanDataScanRisk(String iExchange, String iKey)
@@ -249,7 +251,7 @@ namespace lib.span.SpanInfo
             Dictionary<String, decimal> riskScale = new Dictionary<String, decimal>(), priceScale = new Dictionary<String, decimal>(), deltaScale = new Dictionary<String, decimal>();
             foreach (RSK_SPAN_REC rec in records)
             {
-                String key = null;
+                String key = null, combKey = null;
                 SpanPositionData series = null;
                 switch (rec)
                 {
@@ -259,7 +261,7 @@ namespace lib.span.SpanInfo
                     case RSK_SPAN_REC33 r:
                         comb.DeliveryPeriod = r.DELIVERY_PERIOD;
                         comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
-                        key = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
+                        combKey = m_CombinedContractDtlsObj.COMB_COMMOD_CODE;
                         break;
                     case RSK_SPAN_REC60 r:
                         String period = m_ContractExpiryDtlsObj.EXPIRY_PERIOD;
@@ -279,7 +281,7 @@ namespace lib.span.SpanInfo
                         factory.ValueFactorList[key] = r.VALUE_FACTOR;
                         break;
                     case RSK_SPAN_REC2 r:
-                        comb = NewCombCommodity(factory, r.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                        comb = NewCombCommodity(factory, r.SPAN_SOURCE_ID, combKey = r.COMB_COMMOD_CODE);
                         for (int i = 0; i < r.PROD_CODE.Count; i++)
                         {
                             factory.ProductList[r.PROD_CODE[i]] = comb;
@@ -287,16 +289,16 @@ namespace lib.span.SpanInfo
                         }
                         break;
                     case RSK_SPAN_REC3 r:
-                        factory.CombCommodList[key = r.COMB_COMMOD_CODE ?? m_CombinedContractDtlsObj.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
+                        factory.CombCommodList[combKey = r.COMB_COMMOD_CODE ?? m_CombinedContractDtlsObj.COMB_COMMOD_CODE].IntraMonthList.AddRange(r.MONTH_TIERS);
                         break;
                     case RSK_SPAN_REC4 r:
-                        comb = factory.CombCommodList[key = r.COMB_COMMOD_CODE];
+                        comb = factory.CombCommodList[combKey = r.COMB_COMMOD_CODE];
                         comb.DeliveryPeriod = r.DELIVERY_PERIOD;
                         comb.DeliveryChrgRate = r.DELIVERY_CHRG_RATE;
                         comb.ShortOptionMinRate = r.SOM_RATE;
                         break;
                     case RSK_SPAN_RECC r:
-                        factory.CombCommodList[key = r.COMB_COMMOD_CODE ?? m_CombinedContractDtlsObj.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
+                        factory.CombCommodList[combKey = r.COMB_COMMOD_CODE ?? m_CombinedContractDtlsObj.COMB_COMMOD_CODE].IntraSpreadChrgList.Add(r);
                         break;
                     case RSK_SPAN_RECB r:
                         factory.PriceScanList[key = r.PROD_CODE] = r.PRICE_SCAN * priceScale[key] * factory.ValueFactorList[key];
@@ -313,7 +315,7 @@ namespace lib.span.SpanInfo
                         break;
                     case RSK_SPAN_REC30 r:
                         m_CombinedContractDtlsObj = r;
-                        comb = NewCombCommodity(factory, r.SPAN_SOURCE_ID, key = r.COMB_COMMOD_CODE);
+                        comb = NewCombCommodity(factory, r.SPAN_SOURCE_ID, combKey = r.COMB_COMMOD_CODE);
                         comb.ShortOptionMinRate = r.SOM_RATE;
                         break;
                     case RSK_SPAN_REC40 r:
@@ -329,8 +331,9 @@ namespace lib.span.SpanInfo
                 }
                 if (series != null)
                     factory.SeriesList[series.SeriesKey] = series;
-                if (key != null)
-                    (factory.RecordList.ContainsKey(key) ? factory.RecordList[key] : factory.RecordList[key] = new List<Object>()).Add(rec);
+                Dictionary<String, List<Object>> list = combKey == null ? factory?.RecordList : factory.CombRecordList;
+                if ((key = key ?? combKey) != null)
+                    (list.ContainsKey(key) ? list[key] : list[key] = new List<Object>()).Add(rec);
             }
             CtrlBuildRec6(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC6>().ToList());
             CtrlBuildRec14(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC14>().ToList());

@@ -11,7 +11,7 @@ namespace lib.span.SpanInfo
                                                                ProductList = new SortedDictionary<String, CombinedCommodityData>();
         public Dictionary<String, decimal> PriceScanList = new Dictionary<String, decimal>(), ValueFactorList = new Dictionary<String, decimal>();
         public Dictionary<String, SpanPositionData> SeriesList = new Dictionary<String, SpanPositionData>();
-        public Dictionary<String, List<Object>> RecordList = new Dictionary<String, List<Object>>();
+        public Dictionary<String, List<Object>> RecordList = new Dictionary<String, List<Object>>(), CombRecordList = new Dictionary<String, List<Object>>();
 
         public SpanInfoFactory(String iSpanExchCode)
         {
