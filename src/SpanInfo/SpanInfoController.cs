@@ -149,6 +149,7 @@ namespace lib.span.SpanInfo
                 DeleteRskRows(iSpanSourceId);
                 ReadSpanFileToDB(spanCtrlCache[iSpanSourceId]);
                 ReadSpanFile(iSpanSourceId);
+                SetBaseCCY(BaseCCY);
             }
         }
 
@@ -237,6 +238,7 @@ namespace lib.span.SpanInfo
             ReloadRskSpanCtrl(AllRecords);
             foreach (RSK_SPAN_CTRL ctrl in spanCtrlCache.Values)
                 ReadSpanFile(ctrl);
+            SetBaseCCY(BaseCCY);
             DataLoaded = true;
         }
 
@@ -337,7 +339,6 @@ namespace lib.span.SpanInfo
             }
             CtrlBuildRec6(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC6>().ToList());
             CtrlBuildRec14(iSpanCtrl.SPAN_SOURCE_ID, records.OfType<RSK_SPAN_REC14>().ToList());
-            SetBaseCCY(BaseCCY);
             return true;
         }
 
